@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Object = System.Object;
 /// <summary>
 /// Maps 1-based palette numbers to colours or materials and owns the shared scene material cache
 /// and the built-in texture list.

@@ -19,7 +19,7 @@ public class EditorMenue : MonoBehaviour ,IMenue
     private bool effects = false;
     private Boolean inEditMode;
     private bool video;
-    private int subMenueIndex;
+    private int subMenueIndex = -1;
     public static String status = "";
     /// <summary>
     /// Tracks which edit-mode browser is active: 0 intern materials, 1 textures, 2 images. Starts

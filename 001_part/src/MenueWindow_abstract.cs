@@ -90,6 +90,44 @@ public abstract partial class MenueWindow_abstract : MonoBehaviour
     internal virtual void Awake()
     {
         show = false;
+        zentrale = Zentrale.getInstance();
+        args = new ClickArgs();
+    }
+
+    /// <summary>
+    /// The tabs of a window with captions in bs; OptionsMenue's are the first three.
+    /// </summary>
+    public enum btns { editor, player, register, about }
+
+    /// <summary>
+    /// Shows or hides the window in the given mode with its title.
+    /// </summary>
+    internal virtual void run(bool show, int mode, string _titel)
+    {
+        this.show = show;
+        this.mode = mode;
+        titel = _titel;
+        setMenuetitle(_titel);
+        if (winRect.width == 0)
+            winRect = new Rect(Screen.width / 2 - 150, 40, 300, 300);
+        if (show)
+            zentrale.guiActive(true);
+    }
+
+    /// <summary>
+    /// Draws the tabs, when the window has captions in bs; a click on one selects its mode.
+    /// </summary>
+    internal virtual void OpenFileWindow()
+    {
+        if (bs == null)
+            return;
+        selected = GUILayout.SelectionGrid(mode, bs, bs.Length);
+        mode = selected;
+    }
+
+    void DoMyWindow(int windowID)
+    {
+        OpenFileWindow();
     }
     /// <summary>
     /// Setmenuetitle of the window

@@ -58,6 +58,41 @@ public partial class PRES_Material : Material {
     private PRES_Texture2D.ImageType imageTyp;
     private int currentTexSlot;
 	
+    public PRES_Material(Shader shader) : this(shader, PresenterMaterialTyp.IMAGE)
+    {
+    }
+
+    public PRES_Material(Shader shader, PresenterMaterialTyp type) : base(shader)
+    {
+        setUp(null);
+        materialType = type;
+    }
+
+    /// <summary>
+    /// A copy of the material; a PRES_Material is copied with its slots, counters and type.
+    /// </summary>
+    public PRES_Material(Material material) : base(material)
+    {
+        setUp(material);
+    }
+
+    public PRES_Material(Material material, PresenterMaterialTyp type) : this(material)
+    {
+        materialType = type;
+    }
+
+    private void setUp(Material material)
+    {
+        userList = new List<GameObject>();
+        arrowVec = new Vector2[2] { Vector2.one, Vector2.zero };
+        scalevec = Vector2.one;
+        initialize(material);
+        if (material is PRES_Material)
+        {
+            resetTo((PRES_Material)material, true, true);
+        }
+    }
+
     public void addUser(GameObject go)
     {
         userList.Add(go);
@@ -281,6 +316,15 @@ public partial class PRES_Material : Material {
     {
         setTexProperty(currentTexSlot);
     } 
+
+    /// <summary>
+    /// Gives slot t the current scale and offset and applies them to its texture property.
+    /// </summary>
+    internal void setTexProperty(int t)
+    {
+        texSlots[t].setOffsetValue(offsetvec);
+        texSlots[t].doScale(scalevec, true);
+    }
 
     private Vector2 offsetvec, scalevec;
     private Vector2[] arrowVec;
@@ -653,6 +697,32 @@ public partial class PRES_Material : Material {
         internal PRES_Texture2D.ImageType ImageType;
         private PRES_Material mat;
         private PRES_Texture2D texture;
+
+        public TextureSlot(PRES_Material mat, string propertyName)
+        {
+            this.mat = mat;
+            this.propertyName = propertyName;
+            scalevec = Vector2.one;
+            imgAspectRatio = 1f;
+        }
+
+        /// <summary>
+        /// Empties the slot: its texture is released and taken off the material, scale, offset,
+        /// aspect and image type start again.
+        /// </summary>
+        public void reset()
+        {
+            if (texture != null)
+            {
+                texture.UsedCount--;
+                texture = null;
+                ((Material)mat).SetTexture(propertyName, null);
+            }
+            scalevec = Vector2.one;
+            offsetvec = Vector2.zero;
+            imgAspectRatio = 1f;
+            ImageType = PRES_Texture2D.ImageType.NONE;
+        }
 
         public void setTexture(PRES_Texture2D tex)
         {

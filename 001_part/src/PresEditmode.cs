@@ -45,6 +45,115 @@ public partial class PresEditmode : MonoBehaviour {
     Color gray = Color.gray;
     private bool stretchColor;
 
+    /// <summary>
+    /// Sets up what Update and the other methods use: under the preview camera the scale object
+    /// with the three image rows and their scroll panels, the colour plane and table, the edit and
+    /// reset function planes, the hover preview and the drag cube; then fills the rows.
+    /// </summary>
+    void Start () {
+        zentrale = Zentrale.getInstance();
+        prevCam = zentrale.getprevcam();
+        symbolCollection = zentrale.getSymbolCollection();
+        hitMask = 1 << LayerMask.NameToLayer("preview_True");
+        dropMat = new PRES_Material(Shader.Find("Presenter/Diffuse"), PRES_Material.PresenterMaterialTyp.DRAG_IMAGE);
+
+        imgScale = new GameObject("imgScale");
+        imgScale.transform.parent = prevCam.transform;
+        imgScale.transform.localPosition = new Vector3(0, 0, 10);
+        imgScale.transform.localRotation = Quaternion.identity;
+        imgScale.transform.localScale = new Vector3(screenSizeFactor, screenSizeFactor, 1f);
+        userTextureRow = new PresObjectRow(imgScale.transform, "userTextureRow", 40);
+        userImageRow = new PresObjectRow(imgScale.transform, "userImageRow", 40);
+        internMaterialRow = new PresObjectRow(imgScale.transform, "internMaterialRow", 40);
+        imgRows = new PresObjectRow[] { userTextureRow, userImageRow, internMaterialRow };
+        previewPlane("PreviewBlende", null, new Vector3(0, 40, 1), new Vector3(12, 1, 1.2f));
+        symbolBlende = previewPlane("PreviewBlende_symbols", null, new Vector3(0, -40, 1), new Vector3(12, 1, 1.2f));
+
+        Color[] lastColors = null;
+        string lastColorsFile = Application.dataPath + Zentrale.pSep + "lastColors.bin";
+        if(System.IO.File.Exists(lastColorsFile)) {
+            byte[] b = System.IO.File.ReadAllBytes(lastColorsFile);
+            lastColors = new Color[b.Length / 4];
+            for(int i = 0; i < lastColors.Length; i++)
+                lastColors[i] = new Color(b[i * 4] / 255f, b[i * 4 + 1] / 255f, b[i * 4 + 2] / 255f, b[i * 4 + 3] / 255f);
+        }
+        colorPlane = previewPlane("colorPlane", "_ColorOnly_", new Vector3(-30, 15, 0), new Vector3(1, 1, 1));
+        colorPlane.renderer.sharedMaterial.mainTexture = setColorTexture(Color.white, Vector2.zero);
+        colorTable = previewPlane("colorTable", "_ColorOnly_", new Vector3(-30, 2, 0), new Vector3(1, 1, 1));
+        colorTable.renderer.sharedMaterial.mainTexture = setColorTable(Color.white, Vector2.zero);
+        if(lastColors != null && lastColors.Length == ColorTableTex.width * ColorTableTex.height)
+            setColorTable(lastColors);
+
+        editPlane_0 = previewPlane("editPlane_0", "_EditMat0_", new Vector3(30, 22, 0), new Vector3(0.5f, 1, 0.5f));
+        editPlane_1 = previewPlane("editPlane_1", "_EditMat1_", new Vector3(30, 15, 0), new Vector3(0.5f, 1, 0.5f));
+        editPlane_2 = previewPlane("editPlane_2", "_EditMat2_", new Vector3(30, 8, 0), new Vector3(0.5f, 1, 0.5f));
+        resetPlane_0 = previewPlane("resetPlane_0", "_Reset_", new Vector3(38, 22, 0), new Vector3(0.5f, 1, 0.5f));
+        resetPlane_1 = previewPlane("resetPlane_1", "_Undo_", new Vector3(38, 15, 0), new Vector3(0.5f, 1, 0.5f));
+        resetPlane_2 = previewPlane("resetPlane_2", "_Redo_", new Vector3(38, 8, 0), new Vector3(0.5f, 1, 0.5f));
+
+        previewBgr = previewPlane("previewBgr", null, new Vector3(0, 10, 0.5f), new Vector3(2.2f, 1, 2.2f));
+        imgPreview = previewPlane("imgPreview", null, new Vector3(0, 10, 0), new Vector3(2, 1, 2));
+        imgPreview.renderer.sharedMaterial = new PRES_Material(Shader.Find("VertexLit"), PRES_Material.PresenterMaterialTyp.IMAGE);
+        foreach(GameObject g in new GameObject[] { previewBgr, imgPreview }) {
+            DestroyImmediate(g.collider);
+            g.renderer.enabled = false;
+        }
+
+        dragCube = new GameObject("dragCube");
+        dragCube.transform.parent = prevCam.transform;
+        GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        DestroyImmediate(cube.collider);
+        cube.transform.parent = dragCube.transform;
+        cube.renderer.sharedMaterial = dropMat;
+        cube.renderer.enabled = false;
+        setImgSize(Screen.height * screenSizeFactor / 10f);
+
+        enable(false);
+        StartCoroutine(createImgPlanes());
+    }
+
+    /// <summary>
+    /// A plane on the preview layer under imgScale, facing the preview camera; with a function
+    /// name its material is a function that can be dragged.
+    /// </summary>
+    private GameObject previewPlane(string planeName, string function, Vector3 pos, Vector3 scale) {
+        GameObject p = GameObject.CreatePrimitive(PrimitiveType.Plane);
+        p.name = planeName;
+        p.layer = 9;
+        p.transform.parent = imgScale.transform;
+        p.transform.localRotation = Quaternion.Euler(270, 0, 0);
+        p.transform.localPosition = pos;
+        p.transform.localScale = scale;
+        PRES_Material m = new PRES_Material(Shader.Find("VertexLit"), PRES_Material.PresenterMaterialTyp.FUNCTION);
+        m.Function = function;
+        m.mainTexture = new Texture2D(4, 4);
+        p.renderer.sharedMaterial = m;
+        return p;
+    }
+
+    /// <summary>
+    /// The colour plane's texture: the first call builds the hues from left to right, darker
+    /// towards the bottom; a dropped colour then fills it with that colour from dark to light.
+    /// </summary>
+    public Texture2D setColorTexture(Vector4 c, Vector2 txCoord) {
+        bool first = ColorTex == null;
+        if(first) {
+            ColorTex = new Texture2D(16, 16, TextureFormat.RGB24, false);
+            ColorTex.filterMode = FilterMode.Point;
+        }
+        for(int x = 0; x < ColorTex.width; x++) {
+            float tmp = (float)x / ColorTex.width * 6f;
+            Color hue = first ? (Color)Vector4.Lerp(maincolors[(int)Mathf.Floor(tmp)], maincolors[(int)Mathf.Ceil(tmp)], tmp % 1f) : (Color)c;
+            for(int y = 0; y < ColorTex.height; y++) {
+                Color col = hue * ((y + 1f) / ColorTex.height);
+                col.a = 1f;
+                ColorTex.SetPixel(x, y, col);
+            }
+        }
+        ColorTex.Apply();
+        return ColorTex;
+    }
+
 	public void OnEnable () {
             
  	}

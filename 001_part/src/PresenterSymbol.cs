@@ -35,6 +35,36 @@ public class PresenterSymbol : GameObject {
 
     #region  methods
 
+    /// <summary>
+    /// The preview symbol of a presenter object: takes over the children of go (the symbol the
+    /// caller destroys afterwards) on the preview layer, gives every renderer its own
+    /// PRES_Material and measures the symbol's bounds. Without LOD, the LOD renderers stay off.
+    /// </summary>
+    public PresenterSymbol(APresenterObject po, GameObject go, bool lod) : base(go.name) {
+        this.po = po;
+        renderMatDic = new Dictionary<Renderer, MaterialStruct>();
+        renderDic = new Dictionary<string, Renderer>();
+        foreach (Transform child in go.transform)
+            child.parent = transform;
+
+        bool first = true;
+        foreach (Renderer ren in GetComponentsInChildren(typeof(Renderer), true)) {
+            ren.gameObject.layer = LayerMask.NameToLayer("preview_True");
+            if (!(ren.sharedMaterial is PRES_Material))
+                ren.sharedMaterial = new PRES_Material(ren.sharedMaterial);
+            if (ren.name.StartsWith("shd_"))
+                shdRenderer = ren;
+            if (!lod && ren.name.StartsWith("x_lod_1"))
+                ren.enabled = false;
+            if (first)
+                boundsUnscaled = ren.bounds;
+            else
+                boundsUnscaled.Encapsulate(ren.bounds);
+            first = false;
+        }
+        bounds = boundsUnscaled;
+    }
+
     public void prepareForPreview(Vector3 sv) {
 
         GameObject symbolCollection = Zentrale.getInstance().getSymbolCollection();

@@ -13,6 +13,22 @@ partial class PresenterVPObject : APresenterObject {
 	}
 
 	
+	/// <summary>
+	/// Hands the viewpoints of the data to the walker (position and yaw of each row) and puts it at
+	/// the first.
+	/// </summary>
+	private void setVP() {
+		if(floatArray == null) return;
+		walkScript = zentrale.getFPSBehaviour();
+		Vector4[] vps = new Vector4[floatArray.Length];
+		for(int i = 0; i < vps.Length; i++) {
+			Vector3 p = getPositionFromData(i);
+			vps[i] = new Vector4(p.x, p.y, p.z, getYAngle(i));
+		}
+		walkScript.setViewpoints(vps);
+		walkScript.setFirstViewPoint();
+	}
+
 	public override void updateMeshes(float[][] data) {
 		
         base.updateMeshes(data);
