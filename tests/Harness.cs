@@ -38,6 +38,7 @@ public class Harness : IDisposable
         Zentrale.inEditMode = false;
         ColorTable.destroyMaterials();
         Textout.setText("");
+        typeof(Zentrale).Assembly.GetType("LoadTextFile").GetField("finStr", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
         preStart.showSplash = true;
         Engine.Reset(Path.Combine(Home, "Data"));
         Engine.LevelBuilder = Levels.Build;
@@ -97,6 +98,7 @@ public class Harness : IDisposable
     public void Dispose()
     {
         Console.SetOut(stdout);
+        File.WriteAllText("/tmp/last-test.log", Log.ToString());
         Engine.Reset(Path.Combine(Home, "Data"));
         Environment.CurrentDirectory = Path.GetTempPath();
         if (!Keep) try { Directory.Delete(Home, true); } catch (IOException) { }

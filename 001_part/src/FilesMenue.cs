@@ -292,10 +292,10 @@ public class FilesMenue : MenueWindow_abstract
                 break;
         }
         // Every mode remembers its own last folder, name and toggle, and the settings are saved
-        // after each action.
+        // after each action. A mode without a toggle keeps null there.
         modesTable[mode][5] = stringToEdit;
         modesTable[mode][4] = location_browser;
-        modesTable[mode][1] = toggle;
+        if (modesTable[mode][1] != null) modesTable[mode][1] = toggle;
         settings.Save();
         args.Click = 1;
     }

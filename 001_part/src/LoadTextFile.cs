@@ -63,9 +63,14 @@ class LoadTextFile : MonoBehaviour {
         // local files. In web mode binStream may still be null after the single frame.
         StartCoroutine(setBinStream( filename));
         yield return null;
-        // The buffer is only sniffed for the legacy text marker. GetBuffer may contain unused
-        // trailing capacity, but that does not matter for a Contains check.
-        string checkScript = System.Text.Encoding.Default.GetString(binStream.GetBuffer());
+        // The bytes are only sniffed for the legacy text marker.
+        string checkScript = System.Text.Encoding.Default.GetString(binStream.ToArray());
+        // The sniffed stream is released before openBin reads the .bin through setBinStream,
+        // which replaces binStream. Clearing it leaves the field null for the next load.
+        binStream.SetLength(0);
+        binStream.Close();
+        binStream.Dispose();
+        binStream = null;
         if(checkScript.Contains("<BEGIN.scenelist")) { 
             // The .bin file is looked up by the bare file name without its directory, so relative
             // to the working directory. The same bare name is handed to openBin, which appends
@@ -83,18 +88,12 @@ class LoadTextFile : MonoBehaviour {
                 GameObject go = GameObject.Find("Notausgang");
                 if (go)
                     go.GetComponent<floatSwitch>().setState(true);
-                openBin(legacyFileName);
+                yield return StartCoroutine(openBin(legacyFileName, false, isUpdate));
             }
         }
         else
-            openBin(filename);
+            yield return StartCoroutine(openBin(filename, false, isUpdate));
 
-        // The stream is released here because openBin starts its own read through setBinStream,
-        // which replaces binStream. Clearing it leaves the field null for the next load.
-        binStream.SetLength(0);
-        binStream.Close();
-        binStream.Dispose();
-        binStream = null;
         menuSkript.getInstance().teleportCharacter("");
     }
 
@@ -417,15 +416,22 @@ class LoadTextFile : MonoBehaviour {
         StartCoroutine(openBin(filename, false));
     }
 
-    public IEnumerator openBin(string filename, bool web) {
-        string iPn = (web ? filename : filename + ".bin");
+    /// <summary>
+    /// Reads a scene's .bin: builds its objects from [DATA] through loadSymbols (in place when
+    /// isUpdate), then its textures, material properties and colour table.
+    /// </summary>
+    public IEnumerator openBin(string filename, bool web, bool isUpdate = false) {
+        // A player's scene is named with its ".bin" already.
+        string iPn = (web || filename.ToLower().EndsWith(".bin") ? filename : filename + ".bin");
 
         yield return StartCoroutine(setBinStream(iPn));
 
         long[] fPos = new long[6];
         string s = "";
-        po.Clear();
-        po.TrimExcess();
+        if (!isUpdate) {
+            po.Clear();
+            po.TrimExcess();
+        }
         using(BinaryReader binr = new BinaryReader(binStream)) {
             binr.BaseStream.Seek(0, SeekOrigin.Begin);
             // A file without the marker ends loading without decrementing loadERROR and without
@@ -444,10 +450,9 @@ class LoadTextFile : MonoBehaviour {
                     binr.ReadString();
 
             s = binr.ReadString();
-            // The third header string must equal "presenter", ignoring case. writeBin writes
-            // "alsaRen Lic: " followed by the licence line, so its own output is rejected here
-            // unless that line is shaped to match.
-            if (s.ToLower() != "presenter") {
+            // The third header string is "presenter", ignoring case, in a CAD export, and
+            // "alsaRen Lic: " followed by the licence line in what writeBin writes.
+            if (s.ToLower() != "presenter" && !s.StartsWith("alsaRen Lic: ")) {
                 yield return new WaitForSeconds(2);
                 Debug.Log("Falsches Format" + s);
                 yield break;
@@ -470,11 +475,28 @@ class LoadTextFile : MonoBehaviour {
             int len = readCount(binr, 1);
 
             for (int i = 0; i < len; i++) {
-                // The keys come in with null values here. Properties are then looked up in po with
-                // TryGetValue and always find a null object, so materials fall back to fresh
-                // PRES_Material instances.
-                po.Add(binr.ReadString(), null);
+                // The symbol paths; the object names and placements follow in [DATA].
+                binr.ReadString();
             }
+
+            seekSection(binr, fPos, 1);
+            binr.ReadString();                 // ID
+            int dataLen = readCount(binr, 1);
+            SortedDictionary<string, float[][]> dic = new SortedDictionary<string, float[][]>();
+            for (int i = 0; i < dataLen; i++) {
+                string key = binr.ReadString();
+                float[][] rows = new float[readCount(binr, 1)][];
+                int width = readCount(binr, sizeof(float));
+                for (int j = 0; j < rows.Length; j++) {
+                    rows[j] = new float[width];
+                    for (int k = 0; k < width; k++)
+                        rows[j][k] = binr.ReadSingle();
+                }
+                dic.Add(key, rows);
+            }
+            // Builds the objects into po. No ".bin" stands beside iPn, so loadSymbols leaves the
+            // properties to the rest of this method.
+            yield return StartCoroutine(loadSymbols(dic, iPn, isUpdate, web));
 
             // textures
             seekSection(binr, fPos, 3);

@@ -493,6 +493,8 @@ public class Zentrale : MonoBehaviour {
 		yield return 0;
 		lodInUse = false;
 		if(loadedfilename==null)loadedfilename=fileViewer.getLastOpen();
+		// Each finished part of a load (the objects, then the properties) counts this down to 0.
+		loadERROR = File.Exists(loadedfilename) ? 2 : 4;
 		// Kept on while loading so reading continues when the window loses focus, and switched off
 		// again at the end.
 		Application.runInBackground = true;
@@ -500,7 +502,8 @@ public class Zentrale : MonoBehaviour {
 
 		if(loadedfilename.ToLower().EndsWith(".bin")){
 			yield return StartCoroutine(loadFileBehaviour.openBin(loadedfilename,isWeb));
-			StartCoroutine(LoadTextFile.loadedReady("scene loaded"));
+			StartCoroutine(LoadTextFile.loadedReady(loadERROR == 0 ? "scene loaded" : loadERROR == 1 ? "WARNING: " + loadedfilename + " is corrupt - scene loaded" :
+				"ERROR: " + loadedfilename + (loadERROR == 4 ? " not found" : " is corrupt") + " - no scene loaded"));
 		}
 		else{
 			yield return StartCoroutine(loadFileBehaviour.openFile(loadedfilename, update));

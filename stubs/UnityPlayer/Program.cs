@@ -17,8 +17,9 @@ public static class Program
         Engine.Reset(Path.Combine(home, "Data"));
         Engine.LevelBuilder = Levels.Build;
         Levels.Build(0);
-        while (Application.loadedLevel != 1 && Engine.FrameCount < 3000 && !Engine.HasQuit) Engine.Frame();
-        Engine.RunSeconds(1);
+        // The splash, then level 1 until its menu shows.
+        while ((Zentrale.getInstance() == null || Zentrale.getInstance().getMenue() == null) && Engine.FrameCount < 3000 && !Engine.HasQuit) Engine.Frame();
+        Engine.RunFrames(2);
 
         string line;
         while (!Engine.HasQuit && (line = Console.ReadLine()) != null)
@@ -67,6 +68,8 @@ public static class Program
                 Console.WriteLine("--- screen ---");
                 foreach (GUIControl c in GUI.LastFrame) Console.WriteLine(c);
                 Console.WriteLine("text: " + Textout.getText().Trim().Replace("\n", "\n      "));
+                Camera cam = Camera.main;
+                if (cam != null) Console.WriteLine("camera: at " + cam.transform.position + ", looking " + cam.transform.eulerAngles);
                 Console.WriteLine("--------------");
                 break;
             case "quit":
