@@ -22,10 +22,9 @@ namespace PlayerExport
             string scene = Path.GetFileName(binFile);
             string name = scene.Substring(0, scene.IndexOf("§temp§"));
             PackageFolder = Path.Combine(Path.Combine("OUTPUT", "player"), name);
-            string home = AppDomain.CurrentDomain.BaseDirectory;
-
             if (Directory.Exists(PackageFolder)) Directory.Delete(PackageFolder, true);
-            copyFolder(home, PackageFolder);
+            copyFiles(AppDomain.CurrentDomain.BaseDirectory, PackageFolder);
+            copyFolder(UnityEngine.Application.dataPath, Path.Combine(PackageFolder, "Data"));
             File.Copy(binFile, Path.Combine(PackageFolder, name + ".bin"), true);
             File.Delete(binFile);
             string prs = binFile.Substring(0, binFile.Length - ".bin".Length);
@@ -40,17 +39,19 @@ namespace PlayerExport
             showResult();
         }
 
-        private void copyFolder(string from, string to)
+        private void copyFiles(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string f in Directory.GetFiles(from))
                 if (Array.IndexOf(leftOut, Path.GetFileName(f)) < 0)
                     File.Copy(f, Path.Combine(to, Path.GetFileName(f)), true);
+        }
+
+        private void copyFolder(string from, string to)
+        {
+            copyFiles(from, to);
             foreach (string d in Directory.GetDirectories(from))
-            {
-                string dn = Path.GetFileName(d);
-                if (Array.IndexOf(new[] { "OUTPUT", "scenes", "temp", "TEXTURES", "SPECIALS" }, dn) < 0) copyFolder(d, Path.Combine(to, dn));
-            }
+                if (Path.GetFileName(d) != "temp") copyFolder(d, Path.Combine(to, Path.GetFileName(d)));
         }
 
         /// <summary>The window that names the package, closed by its OK button.</summary>

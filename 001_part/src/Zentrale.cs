@@ -697,10 +697,12 @@ public class Zentrale : MonoBehaviour {
 	}
 
 	public static string clearString(string p) {
-		// Lower-cases the text, spells out German umlauts and ß, and turns spaces into
+		// Lower-cases the file name, spells out German umlauts and ß, and turns spaces into
 		// underscores, so "Große Ansicht" becomes "groszeansicht" with an underscore in place of
-		// the space.
-		return p.ToLower().Replace("ß","sz")
+		// the space. The folder part stays as it is, since the folders' names are case-sensitive
+		// outside Windows.
+		string name = Path.GetFileName(p);
+		return p.Substring(0, p.Length - name.Length) + name.ToLower().Replace("ß","sz")
 			.Replace("ü","ue")
 			.Replace("ö","oe")
 			.Replace("ä","ae")
