@@ -54,7 +54,7 @@ public class EditorTests
             Assert.Equal(SceneFile.ChairColor, ChairMaterial(h).color);
             Assert.StartsWith("wood.png", ChairMaterial(h).mainTexture.name);
             FPSWalker walker = GameObject.Find("First Person Controller").GetComponent<FPSWalker>();
-            Assert.Equal(new Vector3(-1, 1.7f, -5), walker.getPosition());
+            Assert.Equal(new Vector3(-4, 1.7f, -5), walker.getPosition());
         }
     }
 

@@ -38,13 +38,13 @@ public class PlayerTests
     {
         using (Harness h = Player())
         {
-            Assert.Equal(new Vector3(-1, 1.7f, -5), Walker());
+            Assert.Equal(new Vector3(-4, 1.7f, -5), Walker());
             Assert.True(h.Click("Standpunkte"));
             Assert.Equal(new Vector3(3, 1.7f, 3), Walker());
             Assert.Equal(180f, GameObject.Find("First Person Controller").transform.eulerAngles.y, 2);
             Assert.True(GameObject.Find("Main Camera").GetComponent<CamScreenFlash>().blend > 0.5f);
             Assert.True(h.Click("Standpunkte"));
-            Assert.Equal(new Vector3(-1, 1.7f, -5), Walker());
+            Assert.Equal(new Vector3(-4, 1.7f, -5), Walker());
             Assert.Contains("isUp True orig (3.0, 1.7, 3.0)", h.Log.ToString());
         }
     }
@@ -59,8 +59,8 @@ public class PlayerTests
             h.Seconds(0.5f);
             Input.Release(KeyCode.W);
             h.Frames(1);
-            Assert.True(walker.position.x < -1.5f, "forward along the viewpoint's heading");
-            Assert.Equal(-5f, walker.position.z, 3);
+            Assert.True(walker.position.z > -4.5f, "forward along the viewpoint's heading");
+            Assert.Equal(-4f, walker.position.x, 3);
 
             Input.Hold(KeyCode.RightControl);
             Input.Hold(KeyCode.RightArrow);
@@ -68,7 +68,7 @@ public class PlayerTests
             Input.Release(KeyCode.RightArrow);
             Input.Release(KeyCode.RightControl);
             h.Frames(1);
-            Assert.True(walker.eulerAngles.y > 275f, "Ctrl with an arrow turns");
+            Assert.InRange(walker.eulerAngles.y, 5f, 90f);
 
             Input.Hold(KeyCode.PageUp);
             h.Seconds(0.3f);

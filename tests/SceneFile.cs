@@ -26,7 +26,7 @@ public static class SceneFile
         {
             { "S_Chair&7", Enumerable.Range(0, chairs).Select(i => Row(2 + 2 * i, 0, 0)).ToArray() },
             { "T_Table&15", new[] { Row(0, 3, 0) } },
-            { "viewpoint&0", new[] { Row(1, 5, 1.7f, 90), Row(-3, -3, 1.7f, 180) } },
+            { "viewpoint&0", new[] { Row(4, 5, 1.7f, 0), Row(-3, -3, 1.7f, 180) } },
         };
     }
 

@@ -52,7 +52,7 @@ public class PresObjectRow : GameObject
         {
             item.visible = true;
             float w = item.XSize > 0 ? item.XSize * 10f : 10f;
-            item.XPosition = x - w / 2;
+            item.getTransform().localPosition = new Vector3(x - w / 2, 0, 0);
             x -= w + gap;
         }
     }

@@ -141,6 +141,7 @@ namespace UnityEngine
             FrameCount++;
             Time.Advance(FrameTime);
             Input.BeginFrame();
+            MouseOver();
             foreach (Behaviour b in Behaviours())
                 if (b.Runs && !b.started) { b.started = true; Call(b, "Start"); }
             foreach (Behaviour b in Behaviours()) if (b.Runs && b.started) Call(b, "Update");
@@ -159,6 +160,22 @@ namespace UnityEngine
             if (pendingLevel >= 0) LoadLevelNow();
             if (quitRequested) QuitNow();
             Input.EndFrame();
+        }
+
+        static GameObject mouseOver;
+
+        /// <summary>OnMouseOver to the collider under the mouse, seen by the front camera first; OnMouseExit on leaving.</summary>
+        static void MouseOver()
+        {
+            GameObject over = null;
+            foreach (Camera cam in Behaviours().OfType<Camera>().Where(c => c.Runs).OrderByDescending(c => c.depth))
+            {
+                RaycastHit hit;
+                if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane, cam.cullingMask)) { over = hit.collider.gameObject; break; }
+            }
+            if (mouseOver && mouseOver != over) foreach (Component c in mouseOver.components.ToArray()) if (c is MonoBehaviour) Call(c, "OnMouseExit");
+            mouseOver = over;
+            if (over) foreach (Component c in over.components.ToArray()) if (c is MonoBehaviour) Call(c, "OnMouseOver");
         }
 
         public static void RunFrames(int n) { for (int i = 0; i < n && !HasQuit; i++) Frame(); }

@@ -38,6 +38,7 @@ public static class Levels
         GameObject prevCam = new GameObject("PreviewCamera", typeof(Camera));
         prevCam.transform.parent = preview.transform;
         prevCam.camera.enabled = false;
+        prevCam.camera.depth = 1;
 
         GameObject z = new GameObject("Zentrale");
         z.AddComponent<Zentrale>().skin = new GUISkin

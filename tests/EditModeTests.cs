@@ -1,0 +1,188 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The edit mode: thumbnail rows, drag and drop onto the scene, undo/redo/reset, and saving the changes.</summary>
+public class EditModeTests
+{
+    static Harness EditMode()
+    {
+        Harness h = EditorTests.Editor();
+        Directory.CreateDirectory(Path.Combine(h.Home, "TEXTURES/sub"));
+        Directory.CreateDirectory(Path.Combine(h.Home, "SPECIALS/TRANSPARENZ"));
+        Png(Path.Combine(h.Home, "TEXTURES/red.png"), Color.red, 8, 8);
+        Png(Path.Combine(h.Home, "TEXTURES/sub/green.png"), Color.green, 8, 8);
+        Png(Path.Combine(h.Home, "SPECIALS/logo.png"), Color.blue, 16, 8);
+        Png(Path.Combine(h.Home, "SPECIALS/TRANSPARENZ/tree.png"), Color.white, 8, 16);
+        EditorTests.Open(h, "house");
+        Assert.True(h.Click("Bearbeiten"));
+        return h;
+    }
+
+    static void Png(string path, Color c, int w, int ht)
+    {
+        Texture2D t = new Texture2D(w, ht);
+        t.SetPixels(Enumerable.Repeat(c, w * ht).ToArray());
+        File.WriteAllBytes(path, t.EncodeToPNG());
+    }
+
+    /// <summary>Where a world point shows on the screen through the camera.</summary>
+    static Vector3 OnScreen(Camera cam, Vector3 world)
+    {
+        Vector3 local = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
+        float t = Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
+        Rect r = cam.pixelRect;
+        return new Vector3(r.x + (local.x / local.z / (t * cam.aspect) + 1) / 2 * r.width, r.y + (local.y / local.z / t + 1) / 2 * r.height, 0);
+    }
+
+    static Transform[] Thumbnails(string row)
+    {
+        return GameObject.Find(row).transform.children().Where(c => c.gameObject.active).ToArray();
+    }
+
+    /// <summary>Down on the thumbnail, move onto the middle chair, up.</summary>
+    static void DragOntoChair(Harness h, Transform thumbnail)
+    {
+        Camera prev = GameObject.Find("PreviewCamera").camera;
+        Vector3 from = OnScreen(prev, thumbnail.position);
+        Input.MoveMouse(from.x, from.y);
+        h.Frames(1);
+        Input.MouseButton(0, true);
+        h.Frames(1);
+        Vector3 to = OnScreen(Camera.main, new Vector3(-4, 0.4f, 0));
+        Input.MoveMouse(to.x, to.y);
+        h.Frames(2);
+        Input.MouseButton(0, false);
+        h.Frames(2);
+    }
+
+    [Fact]
+    public void TheRowsHoldTheChosenImagesTexturesAndMaterials()
+    {
+        using (Harness h = EditMode())
+        {
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.Contains("§internTex_holz", Thumbnails("userTextureRow").Select(t => t.name));
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.True(h.Click("Eigene Texturen"));
+            Assert.True(h.Click("Mit Unterordnern"));
+            Assert.True(h.Click("Anzeigen"));
+            h.Frames(5);
+            Assert.Contains("row userTextureRow: red, green", h.Log.ToString());
+            Camera prev = GameObject.Find("PreviewCamera").camera;
+            Transform red = Thumbnails("userTextureRow")[0];
+            Vector3 at = OnScreen(prev, red.position);
+            Input.MoveMouse(at.x, at.y);
+            h.Seconds(0.8f);
+            Assert.True(GameObject.Find("imgPreview").renderer.enabled);
+            Assert.Contains("red", h.Screen());
+
+            float x = red.position.x;
+            Input.MoveMouse(at.x + 200, at.y - 40);
+            h.Frames(1);
+            Input.MouseButton(0, true);
+            h.Frames(1);
+            Input.MoveMouse(at.x + 300, at.y - 40);
+            h.Frames(2);
+            Input.MouseButton(0, false);
+            h.Frames(1);
+            Assert.True(red.position.x > x, "the row scrolls with the drag");
+
+            Assert.True(h.Click("Eigene Bilder"));
+            h.Frames(3);
+            Assert.Contains("row userImageRow: logo", h.Log.ToString());
+            Assert.True(h.Click("Eigene Bilder"));
+            Assert.True(h.Click("Freisteller"));
+            Assert.True(h.Click("Anzeigen"));
+            h.Frames(3);
+            Transform tree = Thumbnails("userImageRow").Single();
+            Assert.Equal(PRES_Texture2D.ImageType.CUTOFF, ((PRES_Texture2D)tree.renderer.sharedMaterial.mainTexture).currentImageType);
+
+            Assert.True(h.Click("Interne Materialien"));
+            Assert.Equal(new[] { "§internMat_bumped", "§internMat_glas", "§internMat_metall" }, Thumbnails("internMaterialRow").Select(t => t.name).OrderBy(n => n).ToArray());
+        }
+    }
+
+    [Fact]
+    public void DroppingATextureOrAColourChangesTheObjectAndUndoRedoResetStepIt()
+    {
+        using (Harness h = EditMode())
+        {
+            PRES_Material chair = EditorTests.ChairMaterial(h);
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.True(h.Click("Eigene Texturen"));
+            Assert.True(h.Click("Anzeigen"));
+            h.Frames(5);
+            DragOntoChair(h, Thumbnails("userTextureRow").Single());
+            Assert.StartsWith("TEXTURES", chair.mainTexture.name);
+            Assert.Equal(Color.white, chair.color);
+            Assert.False(Zentrale.IsSaved);
+
+            Transform colorPlane = GameObject.Find("colorPlane").transform;
+            DragOntoChair(h, colorPlane);
+            Color dropped = chair.color;
+            Assert.NotEqual(Color.white, dropped);
+            Assert.Equal(((Texture2D)colorPlane.renderer.sharedMaterial.mainTexture).GetPixel(8, 8), dropped);
+
+            DragOntoChair(h, GameObject.Find("resetPlane_1").transform);
+            Assert.Equal(Color.white, chair.color);
+            Assert.StartsWith("TEXTURES", chair.mainTexture.name);
+            DragOntoChair(h, GameObject.Find("resetPlane_2").transform);
+            Assert.Equal(dropped, chair.color);
+            DragOntoChair(h, GameObject.Find("resetPlane_0").transform);
+            Assert.Equal(Color.white, chair.color);
+            Assert.Equal("dirtyWhite", chair.mainTexture.name);
+        }
+    }
+
+    [Fact]
+    public void ADroppedColourLandsInTheColourTable()
+    {
+        using (Harness h = EditMode())
+        {
+            Camera prev = GameObject.Find("PreviewCamera").camera;
+            Transform colorPlane = GameObject.Find("colorPlane").transform, table = GameObject.Find("colorTable").transform;
+            Vector3 from = OnScreen(prev, colorPlane.position), to = OnScreen(prev, table.position);
+            Input.MoveMouse(from.x, from.y);
+            h.Frames(1);
+            Input.MouseButton(0, true);
+            h.Frames(1);
+            Input.MoveMouse(to.x, to.y);
+            h.Frames(2);
+            Input.MouseButton(0, false);
+            h.Frames(2);
+            Color picked = ((Texture2D)colorPlane.renderer.sharedMaterial.mainTexture).GetPixel(8, 8);
+            Assert.Equal(picked, h.Z.getPreviewBehaviour().getColorTable()[2 * 4 + 2]);
+        }
+    }
+
+    [Fact]
+    public void SavedChangesShowAgainWhenTheSceneIsOpened()
+    {
+        using (Harness h = EditMode())
+        {
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.True(h.Click("Eigene Texturen"));
+            Assert.True(h.Click("Anzeigen"));
+            h.Frames(5);
+            DragOntoChair(h, Thumbnails("userTextureRow").Single());
+            Assert.True(h.Click("Datei"));
+            Assert.True(h.Click("Speichern unter"));
+            GUI.Type("edited");
+            Assert.True(h.Click("Speichern"));
+            h.Frames(3);
+            EditorTests.Open(h, "edited");
+            PRES_Material chair = EditorTests.ChairMaterial(h);
+            Assert.Equal(Color.red, ((Texture2D)chair.mainTexture).GetPixel(0, 0));
+            Assert.StartsWith("TEXTURES", chair.mainTexture.name);
+        }
+    }
+}
+
+static class TransformChildren
+{
+    public static Transform[] children(this Transform t) { return t.Cast<Transform>().ToArray(); }
+}
