@@ -36,6 +36,8 @@ public class Harness : IDisposable
         Zentrale.IsSaved = true;
         Zentrale.loadERROR = 0;
         Zentrale.inEditMode = false;
+        Zentrale.guiIsActive = false;
+        EditorMenue.status = "";
         ColorTable.destroyMaterials();
         Textout.setText("");
         typeof(Zentrale).Assembly.GetType("LoadTextFile").GetField("finStr", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "");
@@ -98,7 +100,6 @@ public class Harness : IDisposable
     public void Dispose()
     {
         Console.SetOut(stdout);
-        File.WriteAllText("/tmp/last-test.log", Log.ToString());
         Engine.Reset(Path.Combine(Home, "Data"));
         Environment.CurrentDirectory = Path.GetTempPath();
         if (!Keep) try { Directory.Delete(Home, true); } catch (IOException) { }

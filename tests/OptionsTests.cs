@@ -22,7 +22,9 @@ public class OptionsTests
             Renderer ground = GameObject.Find("Ground").renderer;
             Options(h);
             Assert.True(h.Click("Spiegelnder Boden"));
+            Assert.True(h.Click("arrowRight", 4));
             Assert.True(h.Click("OK"));
+            Assert.Equal(20f + 2 * 15, h.Field<float>(GameObject.Find("First Person Controller").GetComponent<FPSWalker>(), "maxLodDist"));
             Assert.Equal("Presenter/FX/Mirror_Ground", ground.sharedMaterial.shader.name);
             Assert.True(ground.GetComponent<MirrorReflection>().enabled);
             Assert.False(Zentrale.IsSaved);
@@ -52,7 +54,7 @@ public class OptionsTests
             Assert.Equal((int)(1920 / 1.2f), Screen.width);
             Assert.Equal((int)((int)(1920 / 1.2f) / 1.6f), Screen.height);
             Assert.Equal("File", h.Screen()[0]);
-            Assert.Equal(2, new OptionsMenue.EditorOptionSettings("editorSettings").getCurrent("perf"));
+            Assert.Equal(3, new OptionsMenue.EditorOptionSettings("editorSettings").getCurrent("perf"));
             Assert.Equal(4f, new OptionsMenue.EditorOptionSettings("playerSettings").getCurrent("splashDuration"));
             h.Keep = true;
             home = h.Home;
