@@ -57,6 +57,17 @@ public class EditModeTests
         h.Frames(2);
     }
 
+    /// <summary>Shows the user textures (TEXTURES) in the first row and drops the one there onto the chair.</summary>
+    static void DropUserTexture(Harness h)
+    {
+        Assert.True(h.Click("Interne Texturen"));
+        Assert.True(h.Click("Interne Texturen"));
+        Assert.True(h.Click("Eigene Texturen"));
+        Assert.True(h.Click("Anzeigen"));
+        h.Frames(5);
+        DragOntoChair(h, Thumbnails("userTextureRow").Single());
+    }
+
     [Fact]
     public void TheRowsHoldTheChosenImagesTexturesAndMaterials()
     {
@@ -110,12 +121,7 @@ public class EditModeTests
         using (Harness h = EditMode())
         {
             PRES_Material chair = EditorTests.ChairMaterial(h);
-            Assert.True(h.Click("Interne Texturen"));
-            Assert.True(h.Click("Interne Texturen"));
-            Assert.True(h.Click("Eigene Texturen"));
-            Assert.True(h.Click("Anzeigen"));
-            h.Frames(5);
-            DragOntoChair(h, Thumbnails("userTextureRow").Single());
+            DropUserTexture(h);
             Assert.StartsWith("TEXTURES", chair.mainTexture.name);
             Assert.Equal(Color.white, chair.color);
             Assert.False(Zentrale.IsSaved);
@@ -163,12 +169,7 @@ public class EditModeTests
     {
         using (Harness h = EditMode())
         {
-            Assert.True(h.Click("Interne Texturen"));
-            Assert.True(h.Click("Interne Texturen"));
-            Assert.True(h.Click("Eigene Texturen"));
-            Assert.True(h.Click("Anzeigen"));
-            h.Frames(5);
-            DragOntoChair(h, Thumbnails("userTextureRow").Single());
+            DropUserTexture(h);
             Assert.True(h.Click("Datei"));
             Assert.True(h.Click("Speichern unter"));
             GUI.Type("edited");

@@ -467,8 +467,8 @@ class LoadTextFile : MonoBehaviour {
                 fPos[i] = binr.ReadInt64();
             }
 
-            // Sections are read in the order symbols, textures, then properties, by seeking to
-            // their header slots. Textures must be loaded before properties so that materials can
+            // Sections are read in the order symbols, data, textures, then properties, by seeking
+            // to their header slots. Textures must be loaded before properties so that materials can
             // find them by name.
             seekSection(binr, fPos, 0);
             binr.ReadString();                 // ID

@@ -69,20 +69,10 @@ public partial class PresEditmode : MonoBehaviour {
         previewPlane("PreviewBlende", null, new Vector3(0, 40, 1), new Vector3(12, 1, 1.2f));
         symbolBlende = previewPlane("PreviewBlende_symbols", null, new Vector3(0, -40, 1), new Vector3(12, 1, 1.2f));
 
-        Color[] lastColors = null;
-        string lastColorsFile = Application.dataPath + Zentrale.pSep + "lastColors.bin";
-        if(System.IO.File.Exists(lastColorsFile)) {
-            byte[] b = System.IO.File.ReadAllBytes(lastColorsFile);
-            lastColors = new Color[b.Length / 4];
-            for(int i = 0; i < lastColors.Length; i++)
-                lastColors[i] = new Color(b[i * 4] / 255f, b[i * 4 + 1] / 255f, b[i * 4 + 2] / 255f, b[i * 4 + 3] / 255f);
-        }
         colorPlane = previewPlane("colorPlane", "_ColorOnly_", new Vector3(-30, 15, 0), new Vector3(1, 1, 1));
         colorPlane.renderer.sharedMaterial.mainTexture = setColorTexture(Color.white, Vector2.zero);
         colorTable = previewPlane("colorTable", "_ColorOnly_", new Vector3(-30, 2, 0), new Vector3(1, 1, 1));
         colorTable.renderer.sharedMaterial.mainTexture = setColorTable(Color.white, Vector2.zero);
-        if(lastColors != null && lastColors.Length == ColorTableTex.width * ColorTableTex.height)
-            setColorTable(lastColors);
 
         editPlane_0 = previewPlane("editPlane_0", "_EditMat0_", new Vector3(30, 22, 0), new Vector3(0.5f, 1, 0.5f));
         editPlane_1 = previewPlane("editPlane_1", "_EditMat1_", new Vector3(30, 15, 0), new Vector3(0.5f, 1, 0.5f));
