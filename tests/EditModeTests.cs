@@ -109,6 +109,9 @@ public class EditModeTests
             h.Frames(3);
             Transform tree = Thumbnails("userImageRow").Single();
             Assert.Equal(PRES_Texture2D.ImageType.CUTOFF, ((PRES_Texture2D)tree.renderer.sharedMaterial.mainTexture).currentImageType);
+            Assert.True(h.Click("Freisteller"));
+            Assert.True(h.Click("Verwendete Bilder"));
+            Assert.StartsWith("wood.png", Thumbnails("userImageRow").Single().name);
 
             Assert.True(h.Click("Interne Materialien"));
             Assert.Equal(new[] { "§internMat_bumped", "§internMat_glas", "§internMat_metall" }, Thumbnails("internMaterialRow").Select(t => t.name).OrderBy(n => n).ToArray());
@@ -140,6 +143,12 @@ public class EditModeTests
             DragOntoChair(h, GameObject.Find("resetPlane_0").transform);
             Assert.Equal(Color.white, chair.color);
             Assert.Equal("dirtyWhite", chair.mainTexture.name);
+
+            Assert.True(h.Click("Interne Materialien"));
+            Transform glass = Thumbnails("internMaterialRow").Single(t => t.name == "§internMat_glas");
+            DragOntoChair(h, glass);
+            Assert.Equal("Transparent/Diffuse", chair.shader.name);
+            Assert.Equal("§internMat_glas", chair.name);
         }
     }
 
