@@ -10,7 +10,7 @@ using System.Net;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7, LinuxPlayer = 13 }
+    public enum RuntimePlatform { WindowsPlayer = 2, OSXWebPlayer = 3, WindowsWebPlayer = 5 }
 
     public static class Application
     {
@@ -38,16 +38,14 @@ namespace UnityEngine
         }
     }
 
-    public struct Resolution { public int width, height, refreshRate; }
+    public struct Resolution { public int width, height; }
 
     public static class Screen
     {
         public static int width = 1024, height = 768;
-        public static bool fullScreen;
-        public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
+        public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080 }; } }
         public static void SetResolution(int w, int h, bool fullscreen)
         {
-            fullScreen = fullscreen;
             width = fullscreen ? currentResolution.width : w;
             height = fullscreen ? currentResolution.height : h;
             Debug.Log("Screen " + width + "x" + height + (fullscreen ? " fullscreen" : ""));
@@ -62,7 +60,6 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float realtimeSinceStartup { get { return time; } }
         public static float timeSinceLevelLoad { get { return time - levelStart; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
         internal static void Reset() { time = 0; levelStart = 0; deltaTime = Engine.FrameTime; }
         internal static void Advance(float dt) { deltaTime = dt; time += dt; }
         internal static void LevelLoaded() { levelStart = time; }
@@ -71,7 +68,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
     }

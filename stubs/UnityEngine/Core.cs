@@ -9,8 +9,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane }
+    public enum HideFlags { None = 0, DontSave = 4 }
+    public enum PrimitiveType { Sphere, Cube, Plane }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
@@ -45,7 +45,6 @@ namespace UnityEngine
             return o;
         }
         public static void Destroy(Object o) { if (o) Engine.pendingDestroy.Add(o); }
-        public static void Destroy(Object o, float t) { Destroy(o); }
         public static void DestroyImmediate(Object o) { if (o) o.DestroyNow(); }
         public static void DestroyImmediate(Object o, bool allowDestroyingAssets) { DestroyImmediate(o); }
         public static void DontDestroyOnLoad(Object o)
@@ -144,7 +143,6 @@ namespace UnityEngine
                     if (!c.destroyed && t.Name == typeName) return c;
             return null;
         }
-        public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
@@ -297,9 +295,7 @@ namespace UnityEngine
             if (value != null) value.children.Add(this);
         }
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int i) { return children[i]; }
-        public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public Matrix4x4 localToWorldMatrix
@@ -324,11 +320,9 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
         public void Translate(Vector3 v) { position += TransformDirection(v); }
         public Vector3 TransformDirection(Vector3 v) { return rotation * v; }
-        public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
     }
 
@@ -357,7 +351,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
@@ -371,7 +364,6 @@ namespace UnityEngine
             foreach (Coroutine c in Engine.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
         }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8 }
+    public enum EventType { Repaint = 7 }
     public class Event
     {
         public EventType type = EventType.Repaint;
@@ -39,7 +39,6 @@ namespace UnityEngine
     {
         public string text = "";
         public Texture image;
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
         public GUIContent(Texture image) { this.image = image; }
         public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
@@ -62,7 +61,6 @@ namespace UnityEngine
         static GUISkin m_skin;
         public static bool changed;
         public static int depth;
-        public static Color color = Color.white;
         public delegate void WindowFunction(int id);
 
         /// <summary>The controls of the last finished frame.</summary>
@@ -100,9 +98,7 @@ namespace UnityEngine
         public static bool Button(Rect r, string text) { return Clickable("button", text); }
         public static bool Button(Rect r, GUIContent c) { return Clickable("button", c.Label); }
         public static void Label(Rect r, string text) { Record("label", text); }
-        public static void Box(Rect r, string text) { Record("box", text); }
         public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend) { Record("image", image == null ? "" : image.name); }
-        public static void DrawTexture(Rect r, Texture image) { DrawTexture(r, image, ScaleMode.StretchToFill, true); }
         public static void SetNextControlName(string name) { }
         public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount)
         {
@@ -116,7 +112,6 @@ namespace UnityEngine
         static GUILayoutOption O() { return new GUILayoutOption(); }
         public static GUILayoutOption Width(float w) { return O(); }
         public static GUILayoutOption Height(float h) { return O(); }
-        public static GUILayoutOption ExpandWidth(bool b) { return O(); }
         public static bool Button(string text, params GUILayoutOption[] o) { return GUI.Clickable("button", text); }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] o) { return GUI.Clickable("button", text); }
         public static bool Button(GUIContent c, GUIStyle style, params GUILayoutOption[] o) { return GUI.Clickable("button", c.Label); }

@@ -30,7 +30,6 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public float height = 2f, radius = 0.5f;
-        public bool isGrounded { get; private set; }
         internal override Bounds LocalBounds { get { return new Bounds(Vector3.zero, new Vector3(radius * 2, height, radius * 2)); } }
 
         /// <summary>
@@ -39,14 +38,12 @@ namespace UnityEngine
         /// </summary>
         public void Move(Vector3 motion)
         {
-            isGrounded = false;
             if (motion.y < 0)
             {
                 RaycastHit hit;
                 if (Physics.Raycast(new Ray(transform.position, Vector3.down), out hit, height / 2 - motion.y, Physics.DefaultRaycastLayers, false))
                 {
                     motion.y = height / 2 - hit.distance;
-                    isGrounded = true;
                 }
             }
             transform.position += motion;
@@ -69,7 +66,6 @@ namespace UnityEngine
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "",
                                            "preview_True", "prev_nonHit", "lod_0", "lod_1", "raycheckForZ", "terrain" };
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
     }
 
     public static class Physics

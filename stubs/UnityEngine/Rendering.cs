@@ -11,10 +11,10 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
+    public enum TextureFormat { RGB24 = 3, ARGB32 = 5, DXT1 = 10 }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3 }
     public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
@@ -209,16 +209,13 @@ namespace UnityEngine
         Vector3[] m_vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public Vector2[] uv1 = new Vector2[0];
-        public Vector3[] normals = new Vector3[0];
         public int[] triangles = new int[0];
         public Bounds bounds;
 
         public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-        public Vector2[] uv2 { get { return uv1; } set { uv1 = value; } }
         public int vertexCount { get { return m_vertices.Length; } }
         public int subMeshCount { get { return 1; } }
-        public int[] GetTriangles(int submesh) { return triangles; }
-        public void Clear() { m_vertices = new Vector3[0]; uv = new Vector2[0]; uv1 = new Vector2[0]; normals = new Vector3[0]; triangles = new int[0]; bounds = new Bounds(); }
+        public void Clear() { m_vertices = new Vector3[0]; uv = new Vector2[0]; uv1 = new Vector2[0]; triangles = new int[0]; bounds = new Bounds(); }
         public void RecalculateBounds()
         {
             if (m_vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -226,10 +223,9 @@ namespace UnityEngine
             foreach (Vector3 v in m_vertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void RecalculateNormals() { }
         internal override Object CloneForInstantiate()
         {
-            Mesh m = new Mesh { name = name, uv = (Vector2[])uv.Clone(), uv1 = (Vector2[])uv1.Clone(), normals = (Vector3[])normals.Clone(), triangles = (int[])triangles.Clone() };
+            Mesh m = new Mesh { name = name, uv = (Vector2[])uv.Clone(), uv1 = (Vector2[])uv1.Clone(), triangles = (int[])triangles.Clone() };
             m.vertices = m_vertices;
             return m;
         }
@@ -388,10 +384,8 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera) { }
         public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { }
-        public static void DrawTexture(Rect screenRect, Texture texture) { }
         public static void Blit(Texture source, RenderTexture dest) { }
     }
 }
