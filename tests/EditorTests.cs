@@ -109,6 +109,7 @@ public class EditorTests
             h.Frames(3);
             Assert.True(File.Exists(Path.Combine(h.Home, "scenes/copy.prs")));
             Assert.True(Zentrale.IsSaved);
+            Assert.Equal("copy", Zentrale.TextList["_loadedFile"]);
             FilesMenue files = h.Z.GetComponent<FilesMenue>();
             Assert.Equal("scenes|copy", files.settings.getRecentlyOpenFiles()[0]);
             Assert.Equal("copy", h.Field<object[][]>(files, "modesTable")[2][5]);

@@ -404,7 +404,7 @@ public class Zentrale : MonoBehaviour {
 			loadedfilename=file;
 			loadFileBehaviour.StartCoroutine(loadFileBehaviour.checkFileNew(loadedfilename));
 			IsSaved=true;
-			TextList["loadedFile"]=Path.GetFileNameWithoutExtension(loadedfilename);
+			TextList["_loadedFile"]=Path.GetFileNameWithoutExtension(loadedfilename);
 		}
 
 		// Pending actions such as quit or open only run once the write has finished and a frame
