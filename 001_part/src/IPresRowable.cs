@@ -6,11 +6,9 @@ using UnityEngine;
 public interface IPresRowable
 {
     float XSize { get; }
-    float XPosition { get; set; }
     bool visible { get; set; }
     string getName();
     string getDesciption();
-    bool getUsed();
     bool getTextureFromBin();
     Transform getTransform();
     void destroy();
