@@ -45,6 +45,8 @@ public class OptionsTests
             Assert.True(h.Click("arrowRight", 5));
             Assert.True(h.Click("OK"));
             Assert.Equal(LightRenderMode.ForcePixel, GameObject.Find("Sun").light.renderMode);
+            Assert.Equal("Presenter/Diffuse", ground.sharedMaterial.shader.name);
+            Assert.False(ground.GetComponent<MirrorReflection>().enabled);
             Assert.True(h.Click("No"));
 
             Assert.True(File.Exists(Path.Combine(h.Home, "Data/playerSplash.jpg")));
