@@ -179,6 +179,8 @@ public class EditModeTests
         using (Harness h = EditMode())
         {
             DropUserTexture(h);
+            Assert.True(h.Click("Interne Materialien"));
+            Assert.True(h.Click("Eigene Texturen"));
             Assert.True(h.Click("Datei"));
             Assert.True(h.Click("Speichern unter"));
             GUI.Type("edited");

@@ -10,6 +10,7 @@ public interface IPresRowable
     string getName();
     string getDesciption();
     bool getTextureFromBin();
+    bool getUsed();
     Transform getTransform();
     void destroy();
 }

@@ -26,7 +26,12 @@ public class PresObjectRow : GameObject
 
     public IEnumerator createImgPlanes(string folder, bool subdir)
     {
-        foreach (IPresRowable item in fileItems) item.destroy();
+        // A thumbnail whose texture a material uses stays (hidden), since its texture goes with it.
+        foreach (IPresRowable item in fileItems)
+        {
+            if (item.getUsed()) item.visible = false;
+            else item.destroy();
+        }
         fileItems.Clear();
         showAdded = folder.StartsWith("§");
         transform.localPosition = new Vector3(0, transform.localPosition.y, 0);
