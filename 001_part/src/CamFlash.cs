@@ -37,7 +37,8 @@ public class CamFlash : MonoBehaviour
     public void flash(Color color, float length)
     {
         flashColor = color;
-        blend = length;
+        sTime = length;
+        blend = 1f;
     }
 
     IEnumerator doFlash(float startAlpha, float length)

@@ -94,7 +94,7 @@ public class CamImage : MonoBehaviour
     private void OnEnable()
     {
         if (Application.isEditor)
-            initialize();
+            StartCoroutine(initialize());
     }
 
     /// <summary>

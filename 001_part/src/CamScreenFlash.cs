@@ -60,8 +60,9 @@ public class CamScreenFlash : MonoBehaviour
 
     void OnDisable()
     {
-        // The helper camera is recreated in the next OnPreRender.
+        // The helper camera and its render texture are recreated in the next OnPreRender.
         DestroyImmediate(shaderCamera, true);
+        DestroyImmediate(rTex, true);
     }
 
     void OnPreRender()
@@ -92,7 +93,7 @@ public class CamScreenFlash : MonoBehaviour
             shaderCamera.camera.backgroundColor = new Color(1, 1, 1, 0);
 
             // Twice the screen size with a 16-bit depth buffer, for example 1280x720 gives
-            // 2560x1440. It is created once.
+            // 2560x1440. It is created with the helper camera.
             rTex = new RenderTexture(Screen.width * 2, Screen.height * 2, 16);
             rTex.name = "flashTex";
 

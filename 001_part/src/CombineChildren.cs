@@ -116,8 +116,9 @@ public class CombineChildren : MonoBehaviour
             cnt += mi[i].mesh.vertexCount;
 
                 // With meshes of 40000 and 30000 vertices the total reaches 70000, so the first
-                // goes into one group and counting restarts at 30000.
-                if (cnt > 65000)
+                // goes into one group and counting restarts at 30000. A first mesh above the
+                // limit starts no empty group.
+                if (cnt > 65000 && cmList.Count > 0)
                 {
                     
                     iList.Add(cmList.ToArray(typeof(MeshCombineUtility.MeshInstance)));

@@ -101,7 +101,7 @@ public class FPSWalker : MonoBehaviour
 
             // Rebases the yaw on the current rotation when a mouse drag or a Ctrl-turn ends, so
             // the next drag starts from zero offset instead of snapping back.
-            if ((!Zentrale.guiIsActive && Input.GetMouseButtonUp(0)) || (Input.GetKey(KeyCode.RightControl) && (Input.GetKeyUp(KeyCode.LeftArrow) || Input.GetKeyUp(KeyCode.RightArrow))))
+            if ((!Zentrale.guiIsActive && Input.GetMouseButtonUp(0)) || ((Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftControl)) && (Input.GetKeyUp(KeyCode.LeftArrow) || Input.GetKeyUp(KeyCode.RightArrow))))
             {
                 originalRotation = transform.localRotation;
                 rotationX = 0;

@@ -137,9 +137,9 @@ public class FileSystemBrowser
             // field; elsewhere it uses the parent from the file system.
             if (mode.Equals(modes.DIRECTORIES_ONLY))
             {
-                if (currentDir.Contains("\\"))
+                if (currentDir.Contains("\\") || currentDir.Contains("/"))
                 {
-                    currentDir = currentDir.Remove(currentDir.LastIndexOf("\\"));
+                    currentDir = currentDir.Remove(currentDir.LastIndexOfAny(new char[] { '\\', '/' }));
                 }
                 stringToEdit = currentDir;
             }
@@ -149,6 +149,7 @@ public class FileSystemBrowser
             {
                 // At a drive root there is no parent, so the view falls back to the drive list.
                 currentDir = "";
+                GUILayout.EndVertical();
                 return false;
             }
 
@@ -190,16 +191,23 @@ public class FileSystemBrowser
     void FileBrowser(string location)
     {
         DirectoryInfo currentDirectory = new DirectoryInfo(location);
+        FileInfo[] files;
+        try { files = currentDirectory.GetFiles(filePattern); }
+        catch (Exception)
+        {
+            GUILayout.Label(location + " not accessible", skin.customStyles[0]);
+            return;
+        }
 
         GUILayout.BeginVertical();
 
-        foreach (FileInfo fi in currentDirectory.GetFiles(filePattern))
+        foreach (FileInfo fi in files)
         {
             string file = Path.GetFileNameWithoutExtension(fi.Name);
             if (GUILayout.Button(file, skin.customStyles[1]))
             {
                 if (mode.Equals(modes.DIRECTORIES_ONLY))
-                    return;
+                    continue;
                 // A second click on the same file within one second confirms it, as if OK were
                 // pressed.
                 if (stringToEdit == file && dblClickTimer < 1) //doubleclickfunction

@@ -126,8 +126,9 @@ public class FilesMenue : MenueWindow_abstract
             if (GUILayout.Button(gc, skin.customStyles[0]))
             {
                 // Marker names starting with '§' stand for built-in sets instead of a file; the
-                // folder is cleared to match.
+                // browser's folder is cleared to match, and the mode keeps its own folder.
                 stringToEdit = "§internTex";
+                location_browser = modesTable[mode][4] as string;
                 filebrowser.setCurrentDirectory("");
                 setOK();
             }
@@ -145,6 +146,7 @@ public class FilesMenue : MenueWindow_abstract
             if (GUILayout.Button(gc, skin.customStyles[0]))
             {
                 stringToEdit = "§UsedImages";
+                location_browser = modesTable[mode][4] as string;
                 filebrowser.setCurrentDirectory("");
                 setOK();
             }
@@ -188,7 +190,8 @@ public class FilesMenue : MenueWindow_abstract
             if (showRecOF)
             {
                 ArrayList al = settings.getRecentlyOpenFiles();
-                foreach (string s in al)
+                // A copy is walked, since a click moves its entry to the front of the list.
+                foreach (string s in al.ToArray())
                 {
                     // Each entry is "folder|name"; only the name is shown, and a click opens the
                     // entry as if it came from the browser.
@@ -201,7 +204,7 @@ public class FilesMenue : MenueWindow_abstract
             GUILayout.Space(5);
         }
 
-        // An empty folder, as set for the marker sets, hides the browser.
+        // An empty folder hides the browser.
         if (location_browser != "")
         {
             if (mode >= 7) filebrowser.run(skin, 200, 240);

@@ -59,9 +59,10 @@ class LoadTextFile : MonoBehaviour {
 
     // Datei oeffnen
     public IEnumerator openFile(string filename, bool isUpdate) {
-        // This is not awaited: it only works because setBinStream finishes without yielding for
-        // local files. In web mode binStream may still be null after the single frame.
-        StartCoroutine(setBinStream( filename));
+        // Awaited, since in web mode the download takes frames. A missing file leaves no stream
+        // and nothing to load.
+        yield return StartCoroutine(setBinStream( filename));
+        if (binStream == null) yield break;
         yield return null;
         // The bytes are only sniffed for the legacy text marker.
         string checkScript = System.Text.Encoding.Default.GetString(binStream.ToArray());
@@ -425,6 +426,7 @@ class LoadTextFile : MonoBehaviour {
         string iPn = (web || filename.ToLower().EndsWith(".bin") ? filename : filename + ".bin");
 
         yield return StartCoroutine(setBinStream(iPn));
+        if (binStream == null) yield break;
 
         long[] fPos = new long[6];
         string s = "";
@@ -685,10 +687,10 @@ class LoadTextFile : MonoBehaviour {
     }
 
     /// <summary>
-    /// Leaves binStream untouched when a local file is missing. Callers then use whatever binStream
-    /// holds, which may be null.
+    /// Leaves binStream null when a local file is missing; callers stop there.
     /// </summary>
     private IEnumerator setBinStream(string filename) {
+        binStream = null;
         if (Zentrale.isWeb) {
             // Web paths that do not start with "file" are resolved relative to
             // Application.dataPath.
@@ -771,6 +773,7 @@ class LoadTextFile : MonoBehaviour {
                         }
                         else {
                             Debug.Log("assetBundle is null: " + symbPath);
+                            www.Dispose();
                             continue;
                         }
                     }
@@ -873,26 +876,29 @@ class LoadTextFile : MonoBehaviour {
         yield return 0;
         yield return StartCoroutine(setBinStream(filename));
         yield return 0;
+        if (binStream == null) yield break;
 
         using (BinaryReader binr = new BinaryReader(binStream)) {
             long[] fPos;
 
             binr.BaseStream.Seek(0, SeekOrigin.Begin);
-            // Unlike openBin, a wrong marker does not stop here: the coroutine yields false and
-            // then keeps reading the stream.
-            if (!binr.ReadString().Contains("alsaRen binFile")) yield return false;
+            // As in openBin, a file without the marker ends the import.
+            if (!binr.ReadString().Contains("alsaRen binFile")) yield break;
 
             string s = binr.ReadString().Split(':')[1];
 
             float version = float.Parse(s, nfi);
-            // Version 1.00 files are refused. Version 2.00 files are accepted but, unlike in
-            // openBin, their four extra header strings are not skipped.
+            // Version 1.00 files are refused. Version 2.00 files carry four extra header strings,
+            // which are skipped as in openBin.
             if (s == "1.00"){ 
                 Textout.addText("old Version\n");
                 yield return new WaitForSeconds(2f);
                 Debug.Log("old Version");
                 yield break;
             }             
+            if (s == "2.00")
+                for (int j = 0; j < 4; j++)
+                    binr.ReadString();
 
             // version string procName  versionnr
             string s1 = binr.ReadString(); // Argument in binFile

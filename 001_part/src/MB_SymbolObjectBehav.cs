@@ -10,13 +10,21 @@ using UnityEngine;
 public class MB_SymbolObjectBehav : MonoBehaviour
 {
     private string _name;
+    private PRES_Material material;
 
     /// <summary>
     /// The renderer's shared material must be a PRES_Material, or the cast throws.
     /// </summary>
     void Awake()
     {
-        ((PRES_Material)renderer.sharedMaterial).PRES_MaterialChangedEvent += MB_SymbolObjectBehav_PRES_MaterialChangedEvent;
+        material = (PRES_Material)renderer.sharedMaterial;
+        material.PRES_MaterialChangedEvent += MB_SymbolObjectBehav_PRES_MaterialChangedEvent;
+    }
+
+    void OnDestroy()
+    {
+        // The material may outlive this object.
+        material.PRES_MaterialChangedEvent -= MB_SymbolObjectBehav_PRES_MaterialChangedEvent;
     }
 
     void MB_SymbolObjectBehav_PRES_MaterialChangedEvent(object sender, PRES_Material.PRES_MaterialTexEventArgs e)
@@ -27,7 +35,11 @@ public class MB_SymbolObjectBehav : MonoBehaviour
         {
             Debug.Log(gameObject.name);
             if (((PRES_Material)sender).shader.name.Contains("Mirror_Ground"))
-                gameObject.AddComponent<MirrorReflection_symbolObject>();
+            {
+                // One reflection is enough, however often the reset comes.
+                if (gameObject.GetComponent<MirrorReflection_symbolObject>() == null)
+                    gameObject.AddComponent<MirrorReflection_symbolObject>();
+            }
             else
                 Destroy(gameObject.GetComponent<MirrorReflection_symbolObject>());
 

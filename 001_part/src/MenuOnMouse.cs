@@ -24,7 +24,8 @@ public class MenuOnMouse : MonoBehaviour
     void OnGUI()
     {
         Debug.Log("GUI");
-        retInt = GUI.SelectionGrid(new Rect(Input.mousePosition.x, Input.mousePosition.y, 100, 200),retInt, new String[] { "111","2222","333§§"}, 2);
+        // Mouse y counts from the bottom of the screen, GUI y from the top.
+        retInt = GUI.SelectionGrid(new Rect(Input.mousePosition.x, Screen.height - Input.mousePosition.y, 100, 200),retInt, new String[] { "111","2222","333§§"}, 2);
         active = false;
     }
 }

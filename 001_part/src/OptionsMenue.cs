@@ -45,6 +45,7 @@ public class OptionsMenue : MenueWindow_abstract
             // to match the "*.jpg" filter.
             string[] paths = e.String.Split(new Char[] { '|' });
             splashThumb.replaceContent(paths[0] + "/" + paths[1] + ".jpg");
+            player_settings.settingsTable["splashImageFolder"][1] = paths[0];
         }
 		// Forces a repaint so the thumbnail or browser swap shows in the same frame.
 		GUI.changed = true;
@@ -196,6 +197,7 @@ public class OptionsMenue : MenueWindow_abstract
                 zentrale.getFPSBehaviour().setPerformance((int)editor_settings.getCurrent("perf"));
             // Must run after the changed() checks, or every key would report unchanged.
             editor_settings.setResetvalues();
+            player_settings.setResetvalues();
         }
         if (GUILayout.Button(Zentrale.getTextListEntry("cancel_options")))
         {

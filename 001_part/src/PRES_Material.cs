@@ -18,10 +18,10 @@ public partial class PRES_Material : Material {
     public static string[] UsedColorNames = { "_Color", "_SpecColor", "_Emission", "_ReflectColor","FloatHelper_Color" };
 	public static Shader defaultShader = Shader.Find("Presenter/Diffuse");
     /// <summary>
-    /// Static and shared by every instance, and overwritten by each initialize call. A symbol
-    /// leaving the cut-out shader gets back the shader of the material initialized last.
+    /// The shader this material was initialized with; a symbol leaving the cut-out shader gets it
+    /// back.
     /// </summary>
-    public static Shader originalShader = defaultShader;
+    public Shader originalShader = defaultShader;
     public static Shader transparencShader = Shader.Find("Presenter/CutOff");
     public static Shader panoShader = Shader.Find("Presenter/Panorama");
     private bool isChanged;
@@ -138,16 +138,23 @@ public partial class PRES_Material : Material {
 	{
 		get
 		{
-            // When the main texture is not a PRES_Texture2D, a new wrapper is returned on each
-            // get, and mainTexture itself is left unchanged.
+            // When the main texture is not a PRES_Texture2D, a new wrapper with its pixels is
+            // returned on each get, and mainTexture itself is left unchanged. Without a main
+            // texture there is none.
+            if (mainTexture == null)
+            {
+                return null;
+            }
             if (!mainTexture.GetType().Equals(typeof(PRES_Texture2D)))
 			{
-                return new PRES_Texture2D((bool)mainTexture, true);
+                return new PRES_Texture2D((Texture2D)mainTexture, true);
 			}
             return (PRES_Texture2D)mainTexture;
 		}
         set
         {
+            // No texture leaves the material's texture as it is.
+            if (value == null) return;
             // Shadow suppression is cleared first, and only the cut-out branch turns it back on.
             disable_ZeltbodenShd(false);
             imageTyp = value.currentImageType;
@@ -180,8 +187,10 @@ public partial class PRES_Material : Material {
                     currentTexSlot = 1;
                     if (imageTyp.Equals(PRES_Texture2D.ImageType.MOVED))
                     {
-                        // Only MOVED logos are animated each frame. Other images unsubscribe, so
-                        // the handler never stays attached after the image type changes.
+                        // Only MOVED logos are animated each frame, with the handler attached once.
+                        // Other images unsubscribe, so the handler never stays attached after the
+                        // image type changes.
+                        Zentrale.mainloop -= new EventHandler(Zentrale_mainloop);
                         Zentrale.mainloop += new EventHandler(Zentrale_mainloop);
                     }
                     else
@@ -394,8 +403,8 @@ public partial class PRES_Material : Material {
         }
         else if (source.MaterialType == PresenterMaterialTyp.DRAG_FUNCTION)
         {
-            // _EditMat2_ sets the slot to -1, and the texSlots lookup below then throws. A
-            // function name that matches no case keeps the previous slot.
+            // _EditMatN_ makes slot N the slot being edited. A function name that matches no case
+            // keeps the previous slot.
             if (source.Function == "_EditMat0_")
             {
                 currentTexSlot = 0;
@@ -406,7 +415,7 @@ public partial class PRES_Material : Material {
             }
             else if (source.Function == "_EditMat2_")
             {
-                currentTexSlot = -1;
+                currentTexSlot = 2;
             }
             else if (source.Function == "_ColorOnly_")
             {
@@ -589,6 +598,7 @@ public partial class PRES_Material : Material {
             arrowVec = resetMaterial.arrowVec;
             if (texSlots[1].ImageType == PRES_Texture2D.ImageType.MOVED)
             {
+                Zentrale.mainloop -= new EventHandler(Zentrale_mainloop);
                 Zentrale.mainloop += new EventHandler(Zentrale_mainloop);
             }
             else
@@ -668,6 +678,7 @@ public partial class PRES_Material : Material {
 
     internal virtual void clear()
     {
+        Zentrale.mainloop -= new EventHandler(Zentrale_mainloop);
         userList.Clear();
         for (int i = 0; i < texSlots.Length; i++)
         {

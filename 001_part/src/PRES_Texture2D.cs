@@ -216,6 +216,7 @@ public class PRES_Texture2D : Texture2D
         fromBinfile = true;
         hasMipmap = reader.ReadBoolean();
         imgageCount = reader.ReadInt32();
+        bool reload = false;
 
         if ( imgageCount == 1)
         {
@@ -229,11 +230,12 @@ public class PRES_Texture2D : Texture2D
                 if (!Zentrale.isWeb)
                 {
                     FileInfo fi = new FileInfo(name);
-                    // Only an unchanged file on disk is reloaded; otherwise the name gets a time
-                    // suffix and the internal marker, so it is not taken for that file.
+                    // Only an unchanged file on disk is reloaded, once the stored image type is
+                    // read below; otherwise the name gets a time suffix and the internal marker,
+                    // so it is not taken for that file.
                     if (fi.Exists && fi.LastWriteTime.Ticks == data1 && data2 == fi.Length)
                     {
-                        downloadImg(name);
+                        reload = true;
                     }
                     else
                     {
@@ -252,8 +254,10 @@ public class PRES_Texture2D : Texture2D
         imgAspectRatio = reader.ReadSingle();
         newStream.Close();
         newStream.Dispose();
-        // Rescaling here also reapplies the stored alpha mode, because fromBinfile is set.
-        resizeToPoT_alpha(512,1,hasMipmap);
+        // Rescaling here also reapplies the stored alpha mode, because fromBinfile is set;
+        // downloadImg rescales a reloaded file the same way.
+        if (reload) downloadImg(name);
+        else resizeToPoT_alpha(512,1,hasMipmap);
     }
     private void downloadImg(string filename){
 

@@ -222,6 +222,7 @@ public partial class PresEditmode : MonoBehaviour {
 
         } else if(Input.GetMouseButtonUp(0)){
 
+            bool dropping = drag;
             Ray ray = prevCam.ScreenPointToRay(Input.mousePosition);
             // The drop ray also hits the scene-object layers in hitMask, so a drop onto a preview
             // symbol is handled here.
@@ -252,10 +253,10 @@ public partial class PresEditmode : MonoBehaviour {
                 }
             }
 
-                // If nothing was hit in the preview view, the drop is tested against the 3D scene
-                // seen by the main camera.
+                // If nothing was hit in the preview view, a material drag is dropped onto the 3D
+                // scene seen by the main camera.
                 ray = Zentrale.mainCam.ScreenPointToRay(Input.mousePosition);
-            if(Physics.Raycast(ray, out dropHit,
+            if(dropping && Physics.Raycast(ray, out dropHit,
                              1000, 1 << LayerMask.NameToLayer("terrain") | 1 << LayerMask.NameToLayer("lod_0") |
                                                  1 << LayerMask.NameToLayer("Default") |
                                                  1 << LayerMask.NameToLayer("raycheckForZ"))){
@@ -396,7 +397,7 @@ public partial class PresEditmode : MonoBehaviour {
                     // maincolors. The closing red entry keeps the Ceil index in range when the
                     // position reaches the last segment.
                     float tmp = (float)i / (float)cp.Length*6f;
-                    cp[i] = Vector4.Lerp(maincolors[(int)Mathf.Floor(tmp)], maincolors[(int)Mathf.Ceil(tmp)], (tmp * 6f)%1f);
+                    cp[i] = Vector4.Lerp(maincolors[(int)Mathf.Floor(tmp)], maincolors[(int)Mathf.Ceil(tmp)], tmp % 1f);
                 }
                 ColorTableTex.SetPixels(cp);
             } else {

@@ -129,11 +129,12 @@ public class PresImagePlane : GameObject, IPresRowable {
         set { base.active = value; }
     }
     public bool getTextureFromBin() {
-        return texture.fromBinfile;
+        // A material plane has no texture.
+        return texture != null && texture.fromBinfile;
     }
     public bool getUsed() {
         // Internal textures always count as used, so they are never treated as removable.
-        return (texture.UsedCount > 0 || texture.name.EndsWith("§internal§"));
+        return texture != null && (texture.UsedCount > 0 || texture.name.EndsWith("§internal§"));
     }
     public void destroy() {
         Debug.Log("DESTROYED  " + name);

@@ -59,14 +59,18 @@ public class PresenterSymbolObject : APresenterObject {
 
         base.updateMeshes(data);
 
-        // Null data means the object is hidden: the combined child meshes are destroyed and the
-        // mesh-to-material map cleared, so OnRenderObject has nothing to draw.
+        // The combined child meshes, and the meshes drawn from the mesh-to-material map, are
+        // destroyed and the map cleared before new data is built. Null data means the object is
+        // hidden, so OnRenderObject has nothing to draw.
+        foreach(MeshFilter mf in GetComponentsInChildren(typeof(MeshFilter))) {
+            DestroyImmediate(mf.sharedMesh, true);
+            DestroyImmediate(mf.gameObject, true);
+        }
+        foreach(Mesh[] ma in meshMatDic.Keys) {
+            foreach(Mesh mm in ma) if(mm) DestroyImmediate(mm, true);
+        }
+        meshMatDic.Clear();
         if(data == null) {
-            foreach(MeshFilter mf in GetComponentsInChildren(typeof(MeshFilter))) {
-                DestroyImmediate(mf.sharedMesh, true);
-                DestroyImmediate(mf.gameObject, true);
-            }
-            meshMatDic.Clear();
             presenterSymbol.setActive(false);
         } else {
             createCombinedMeshes(presenterSymbol, data, true);
@@ -74,9 +78,9 @@ public class PresenterSymbolObject : APresenterObject {
     }
     public virtual void createCombinedMeshes(PresenterSymbol ps, float[][] data, bool isUpdate) {
         
-        // Each placement row needs 16 floats for a 4x4 matrix; a short first row skips the whole
-        // build, short later rows are skipped one by one.
-        if(data[0].Length < 16) {
+        // Each placement row needs 16 floats for a 4x4 matrix; no rows or a short first row skip
+        // the whole build, short later rows are skipped one by one.
+        if(data.Length == 0 || data[0].Length < 16) {
             return;
         }
 
@@ -162,10 +166,9 @@ public class PresenterSymbolObject : APresenterObject {
             PresSymbolCombineUtility.MeshInstance meshInstance = new PresSymbolCombineUtility.MeshInstance();
             meshInstance.mesh = meshFilter.mesh;
 
-            meshFilter.mesh.name = curRenderer.name;
-
             if(curRenderer != null && curRenderer.enabled && meshFilter.mesh != null) {
 
+                meshFilter.mesh.name = curRenderer.name;
 
                 if(!isUpdate) {
                     material = (PRES_Material)curRenderer.sharedMaterial;                    
@@ -380,6 +383,11 @@ public class PresenterSymbolObject : APresenterObject {
 
             }
 
+        }
+
+        // The per-material meshes were only the templates of the placements.
+        foreach(DictionaryEntry kvp in propHiearachieMaterialToMesh) {
+            DestroyImmediate(((PresSymbolCombineUtility.MeshInstance)((ArrayList)kvp.Value)[0]).mesh, true);
         }
 
         materialToMesh.Clear();
