@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -57,6 +59,28 @@ public class EditModeTests
         h.Frames(2);
     }
 
+    /// <summary>Opens the image window from the menu's image button and shows one of its sets.</summary>
+    static void ShowImages(Harness h, string button, string set)
+    {
+        Assert.True(h.Click(button));
+        Assert.True(h.Click(button));
+        Assert.True(h.Click(set));
+        Assert.True(h.Click("Anzeigen"));
+        h.Frames(3);
+    }
+
+    /// <summary>Down and up on the middle chair, with nothing dragged.</summary>
+    static void ClickOnChair(Harness h)
+    {
+        Vector3 at = OnScreen(Camera.main, new Vector3(-4, 0.4f, 0));
+        Input.MoveMouse(at.x, at.y);
+        h.Frames(1);
+        Input.MouseButton(0, true);
+        h.Frames(1);
+        Input.MouseButton(0, false);
+        h.Frames(2);
+    }
+
     /// <summary>Shows the user textures (TEXTURES) in the first row and drops the one there onto the chair.</summary>
     static void DropUserTexture(Harness h)
     {
@@ -110,6 +134,11 @@ public class EditModeTests
             Transform tree = Thumbnails("userImageRow").Single();
             Assert.Equal(PRES_Texture2D.ImageType.CUTOFF, ((PRES_Texture2D)tree.renderer.sharedMaterial.mainTexture).currentImageType);
             Assert.True(h.Click("Freisteller"));
+            Assert.True(h.Click("SPECIALS/TRANSPARENZ"));
+            Assert.True(h.Click("Anzeigen"));
+            h.Frames(3);
+            Assert.EndsWith("logo.png", Thumbnails("userImageRow").Single().name);
+            Assert.True(h.Click("Eigene Bilder"));
             Assert.True(h.Click("Verwendete Bilder"));
             Assert.StartsWith("wood.png", Thumbnails("userImageRow").Single().name);
 
@@ -138,6 +167,8 @@ public class EditModeTests
             DragOntoChair(h, GameObject.Find("resetPlane_1").transform);
             Assert.Equal(Color.white, chair.color);
             Assert.StartsWith("TEXTURES", chair.mainTexture.name);
+            ClickOnChair(h);
+            Assert.StartsWith("TEXTURES", chair.mainTexture.name);
             DragOntoChair(h, GameObject.Find("resetPlane_2").transform);
             Assert.Equal(dropped, chair.color);
             DragOntoChair(h, GameObject.Find("resetPlane_0").transform);
@@ -149,6 +180,34 @@ public class EditModeTests
             DragOntoChair(h, glass);
             Assert.Equal("Transparent/Diffuse", chair.shader.name);
             Assert.Equal("§internMat_glas", chair.name);
+
+            DragOntoChair(h, GameObject.Find("editPlane_2").transform);
+            Assert.Equal(4, chair.textureChanged & 4);
+            Assert.DoesNotContain("Exception:", h.Log.ToString());
+        }
+    }
+
+    [Fact]
+    public void TheNextDropTakesACutOutOrAnAnimatedImageOffTheObject()
+    {
+        using (Harness h = EditMode())
+        {
+            Png(Path.Combine(h.Home, "SPECIALS/ANIMATION/wave.png"), Color.magenta, 16, 8);
+            PRES_Material chair = EditorTests.ChairMaterial(h);
+            ShowImages(h, "Eigene Bilder", "Freisteller");
+            DragOntoChair(h, Thumbnails("userImageRow").Single());
+            Assert.Equal("Presenter/CutOff", chair.shader.name);
+            DropUserTexture(h);
+            // The chair's own shader, that of its symbol (the placeholder's Diffuse).
+            Assert.Equal("Diffuse", chair.shader.name);
+
+            ShowImages(h, "Freisteller", "Animationen");
+            Transform wave = Thumbnails("userImageRow").Single();
+            DragOntoChair(h, wave);
+            DragOntoChair(h, wave);
+            DragOntoChair(h, GameObject.Find("resetPlane_0").transform);
+            Delegate loop = (Delegate)typeof(Zentrale).GetField("mainloop", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(chair, (loop == null ? new Delegate[0] : loop.GetInvocationList()).Select(d => d.Target));
         }
     }
 
@@ -186,6 +245,9 @@ public class EditModeTests
             GUI.Type("edited");
             Assert.True(h.Click("Speichern"));
             h.Frames(3);
+            Assert.True(h.Click("Eigene Texturen"));
+            Assert.True(h.Click("Interne Texturen"));
+            Assert.Equal("TEXTURES", h.Field<object[][]>(h.Z.GetComponent<FilesMenue>(), "modesTable")[7][4]);
             EditorTests.Open(h, "edited");
             PRES_Material chair = EditorTests.ChairMaterial(h);
             Assert.Equal(Color.red, ((Texture2D)chair.mainTexture).GetPixel(0, 0));

@@ -74,6 +74,7 @@ public class EditorTests
             h.Z.StartCoroutine((IEnumerator)typeof(Zentrale).GetMethod("newSceneLoaded", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(h.Z, new object[] { false }));
             Loaded(h);
             Assert.Contains("ERROR: scenes/gone.prs not found - no scene loaded", Textout.getText());
+            Assert.DoesNotContain("Exception:", h.Log.ToString());
         }
     }
 
@@ -115,7 +116,14 @@ public class EditorTests
             Assert.Equal("copy", h.Field<object[][]>(files, "modesTable")[2][5]);
             Assert.True(File.Exists(Path.Combine(h.Home, "Data/menuSettings.dat")));
 
-            Open(h, "copy");
+            // Opened again from the recent files.
+            Assert.True(h.Click("Datei"));
+            Assert.True(h.Click("Öffnen"));
+            Assert.True(h.Click("Zuletzt geöffnet"));
+            Textout.setText("");
+            Assert.True(h.Click("copy"));
+            Loaded(h);
+            Assert.DoesNotContain("Exception:", h.Log.ToString());
             Assert.Equal(new[] { "S_Chair&7", "T_Table&15", "viewpoint&0" }, h.Z.getPresenterList().Keys.OrderBy(k => k).ToArray());
             Assert.Equal(3, ((PresenterSymbolObject)h.Z.getPresenterList()["S_Chair&7"]).transforms.Length);
             Assert.Equal(Color.green, ChairMaterial(h).color);

@@ -85,6 +85,15 @@ public class OptionsTests
             Assert.Equal(0, table["lang"][1]);
             Assert.Equal(2, table["aspect"][1]);
             Assert.False(File.Exists(Path.Combine(h.Home, "Data/editorSettings.dat")));
+
+            // Cancel goes back to what OK last saved.
+            Options(h);
+            Assert.True(h.Click("Player"));
+            Assert.True(h.Click("arrowRight", 5));
+            Assert.True(h.Click("OK"));
+            Options(h);
+            Assert.True(h.Click("Abbrechen"));
+            Assert.Equal(3, h.Field<OptionsMenue.EditorOptionSettings>(options, "player_settings").settingsTable["splashDuration"][1]);
         }
     }
 

@@ -26,10 +26,12 @@ public class PlayerTests
             Assert.Equal(SceneFile.ChairColor, EditorTests.ChairMaterial(h).color);
 
             h.Frames(100, () => Textout.getText() == "");
+            Assert.Equal(1f, GameObject.Find("Main Camera").GetComponent<CamFlash>().sTime);
             h.Z.openBinFile("gone");
             EditorTests.Loaded(h);
             Assert.Equal("ERROR: gone.bin not found - no scene loaded", Textout.getText());
             Assert.Equal(new[] { "Beenden", "Standpunkte", Textout.getText() }, h.Screen());
+            Assert.DoesNotContain("Exception:", h.Log.ToString());
         }
     }
 
@@ -69,6 +71,20 @@ public class PlayerTests
             Input.Release(KeyCode.RightControl);
             h.Frames(1);
             Assert.InRange(walker.eulerAngles.y, 5f, 90f);
+
+            Input.Hold(KeyCode.LeftControl);
+            Input.Hold(KeyCode.RightArrow);
+            h.Seconds(0.3f);
+            Input.Release(KeyCode.RightArrow);
+            h.Frames(1);
+            Input.Release(KeyCode.LeftControl);
+            h.Frames(1);
+            float turned = walker.eulerAngles.y;
+            Input.MouseButton(0, true);
+            h.Frames(1);
+            Input.MouseButton(0, false);
+            h.Frames(1);
+            Assert.Equal(turned, walker.eulerAngles.y, 2);
 
             Input.Hold(KeyCode.PageUp);
             h.Seconds(0.3f);

@@ -22,6 +22,15 @@ public class PublishTests
         Assert.True(h.Click(ok));
     }
 
+    static void ImportStyle(Harness h, string name)
+    {
+        Assert.True(h.Click("Datei"));
+        Assert.True(h.Click("Stil importieren"));
+        GUI.Type(name);
+        Assert.True(h.Click("Stil importieren"));
+        h.Frames(10);
+    }
+
     [Fact]
     public void AnExportedStyleImportedAgainGivesTheMaterialsBack()
     {
@@ -35,14 +44,15 @@ public class PublishTests
             PRES_Material chair = EditorTests.ChairMaterial(h);
             chair.setColorFromTable(Color.green);
             h.Z.getPreviewBehaviour().setColorTable(Enumerable.Repeat(Color.black, 16).ToArray());
-            Assert.True(h.Click("Datei"));
-            Assert.True(h.Click("Stil importieren"));
-            GUI.Type("house");
-            Assert.True(h.Click("Stil importieren"));
-            h.Frames(10);
+            ImportStyle(h, "house");
             Assert.Equal(SceneFile.ChairColor, chair.color);
             Assert.StartsWith("wood.png", chair.mainTexture.name);
             Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f), h.Z.getPreviewBehaviour().getColorTable()[15]);
+
+            chair.setColorFromTable(Color.green);
+            SceneFile.Write(h.Home, "OUTPUT/styles/old", bin: true, version: "2.00");
+            ImportStyle(h, "old");
+            Assert.Equal(SceneFile.ChairColor, chair.color);
         }
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -97,6 +98,23 @@ public class RuleTests
             Assert.Equal("holz_dkl_fromcolor", wood.name);
             Assert.Equal(PRES_Material.PresenterMaterialTyp.SYMBOL, wood.MaterialType);
             Assert.Equal("255,\t255,\t255", ColorTable.getColorStr(999));
+        }
+    }
+
+    [Fact]
+    public void APanoramaReadBackFromASceneKeepsItsSize()
+    {
+        using (Harness h = new Harness())
+        {
+            Directory.CreateDirectory("SPECIALS/PANORAMA");
+            File.WriteAllBytes("SPECIALS/PANORAMA/pano.png", new Texture2D(1024, 256).EncodeToPNG());
+            PRES_Texture2D pano = new PRES_Texture2D("SPECIALS/PANORAMA/pano.png", 512, PRES_Texture2D.ImageType.PANO);
+            Assert.Equal(1024, pano.width);
+            byte[] saved = (byte[])typeof(PRES_Texture2D).GetMethod("getData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pano, null);
+            PRES_Texture2D read = new PRES_Texture2D(false, true);
+            typeof(PRES_Texture2D).GetMethod("setData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(read, new object[] { saved });
+            Assert.Equal(1024, read.width);
+            Assert.Equal("SPECIALS/PANORAMA/pano.png", read.name);
         }
     }
 

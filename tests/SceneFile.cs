@@ -30,8 +30,9 @@ public static class SceneFile
         };
     }
 
-    /// <summary>Writes HOME/DIR/NAME.prs(.bin); with bin, NAME.bin alone, as a player reads it.</summary>
-    public static string Write(string home, string path, Dictionary<string, float[][]> data = null, bool bin = false)
+    /// <summary>Writes HOME/DIR/NAME.prs(.bin); with bin, NAME.bin alone, as a player reads it.
+    /// Version 2.00 has four more header strings.</summary>
+    public static string Write(string home, string path, Dictionary<string, float[][]> data = null, bool bin = false, string version = "2.10")
     {
         data = data ?? Placements();
         foreach (string key in data.Keys.Where(k => !k.StartsWith("viewpoint")))
@@ -43,22 +44,23 @@ public static class SceneFile
         }
         string target = Path.Combine(home, path);
         Directory.CreateDirectory(Path.GetDirectoryName(target));
-        if (bin) File.WriteAllBytes(target + ".bin", Bytes(data));
+        if (bin) File.WriteAllBytes(target + ".bin", Bytes(data, version));
         else
         {
             File.WriteAllText(target + ".prs", "CAD scene\n");
-            File.WriteAllBytes(target + ".prs.bin", Bytes(data));
+            File.WriteAllBytes(target + ".prs.bin", Bytes(data, version));
         }
         return target;
     }
 
-    static byte[] Bytes(Dictionary<string, float[][]> data)
+    static byte[] Bytes(Dictionary<string, float[][]> data, string version)
     {
         string[] keys = data.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray();
         MemoryStream ms = new MemoryStream();
         BinaryWriter w = new BinaryWriter(ms);
         w.Write("alsaRen binFile copyright:cad");
-        w.Write("version:2.10");
+        w.Write("version:" + version);
+        if (version == "2.00") foreach (string extra in new[] { "cad", "export", "de", "-" }) w.Write(extra);
         w.Write("presenter");
         w.Write(5);
         long slots = ms.Position;
