@@ -53,6 +53,8 @@ public class PublishTests
             SceneFile.Write(h.Home, "OUTPUT/styles/old", bin: true, version: "2.00");
             ImportStyle(h, "old");
             Assert.Equal(SceneFile.ChairColor, chair.color);
+            ImportStyle(h, "missing");
+            Assert.DoesNotContain("Exception:", h.Log.ToString());
         }
     }
 
