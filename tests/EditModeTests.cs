@@ -84,11 +84,8 @@ public class EditModeTests
     /// <summary>Shows the user textures (TEXTURES) in the first row and drops the one there onto the chair.</summary>
     static void DropUserTexture(Harness h)
     {
-        Assert.True(h.Click("Interne Texturen"));
-        Assert.True(h.Click("Interne Texturen"));
-        Assert.True(h.Click("Eigene Texturen"));
-        Assert.True(h.Click("Anzeigen"));
-        h.Frames(5);
+        ShowImages(h, "Interne Texturen", "Eigene Texturen");
+        h.Frames(2);
         DragOntoChair(h, Thumbnails("userTextureRow").Single());
     }
 
