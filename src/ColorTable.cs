@@ -318,10 +318,9 @@ public class ColorTable : MonoBehaviour {
         // The fields may carry tabs and spaces, which float.Parse tolerates as surrounding
         // whitespace.
         Color res = new Color(float.Parse(sc[0]), float.Parse(sc[1]), float.Parse(sc[2]), 1);
-        float temp = 255.0f;
         // Scales 0-255 down to Unity's 0-1 range, e.g. 204 becomes 0.8; dividing also divides
         // alpha, so it is set back to 1 afterwards.
-        res = res / temp;
+        res = res / 255.0f;
         res.a = 1;
         return res;
 

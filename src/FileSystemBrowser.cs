@@ -81,16 +81,12 @@ public class FileSystemBrowser
 
     void DriveBrowser()
     {
-        string s;
         string[] drives = Directory.GetLogicalDrives();
         foreach (string drive in drives)
         {
-            s = drive;
-            string driveButtonText = "Drive " + s;
-
-            if (GUILayout.Button(new GUIContent(driveButtonText, driveTexture), skin.customStyles[0]))
+            if (GUILayout.Button(new GUIContent("Drive " + drive, driveTexture), skin.customStyles[0]))
             {
-                currentDir = s;
+                currentDir = drive;
             }
         }
     }
@@ -124,13 +120,12 @@ public class FileSystemBrowser
         string s = currentDir;
         int i = currentDir.LastIndexOf("\\");
 
-        var dir = new GUIContent(s);
         if (i > 0)
         {
             // The up button shows only the last path segment, including its leading backslash.
             s = s.Remove(0, i);
         }
-        dir = new GUIContent(s, dirUpTexture);
+        GUIContent dir = new GUIContent(s, dirUpTexture);
         if (GUILayout.Button(dir, skin.customStyles[0]))
         {
             // In folder mode the up button trims the string path and mirrors it into the edit

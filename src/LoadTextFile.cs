@@ -958,7 +958,7 @@ class LoadTextFile : MonoBehaviour {
                     material.shader = (Shader)readUnityObject(binr, typeof(Shader));
                     if (rendererName.Equals("Ground")) {
                         bool mirr = material.shader == Shader.Find("Presenter/FX/Mirror_Ground");
-                        ((Behaviour)Zentrale.getGroundRenderer().GetComponent<MirrorReflection>()).enabled = mirr;
+                        Zentrale.getGroundRenderer().GetComponent<MirrorReflection>().enabled = mirr;
                         if (mirr)
                             Zentrale.setShadow(false);
                     }

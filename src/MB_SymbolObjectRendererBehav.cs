@@ -21,7 +21,7 @@ public class MB_SymbolObjectRendererBehav : MonoBehaviour
         if (rendered)
             return;
 
-        ((PresenterSymbolObject)(object)gameObject).OnRenderObject();
+        ((PresenterSymbolObject)gameObject).OnRenderObject();
 
         rendered = true;
     }

@@ -15,7 +15,7 @@ public class MB_showNameOnOver : MonoBehaviour
 
     void Awake()
     {
-        _name = ((IPresRowable)(object)gameObject).getDesciption();
+        _name = ((IPresRowable)gameObject).getDesciption();
         if (_name.Contains("§internal§"))
         {
             // Such descriptions must contain "&". For example, "Pump&§internal§" becomes "Pump

@@ -17,11 +17,6 @@ public class OptionsMenue : MenueWindow_abstract
     private bool lastmirror;
 
 
-    public OptionsMenue()
-    {
-    }
-
-
     internal override void Awake()
     {
         base.Awake();
@@ -161,7 +156,7 @@ public class OptionsMenue : MenueWindow_abstract
         GUILayout.BeginHorizontal();
         if (GUILayout.Button(Zentrale.getTextListEntry("ok_options")))
         {
-            if (!(mirror == lastmirror))
+            if (mirror != lastmirror)
             {
                 lastmirror = mirror;
                 Zentrale.getGroundRenderer().sharedMaterial.shader = mirror ? Shader.Find("Presenter/FX/Mirror_Ground") : Shader.Find("Presenter/Diffuse");
@@ -207,7 +202,7 @@ public class OptionsMenue : MenueWindow_abstract
             player_settings.reset();
             splashThumb.replaceContent(Application.dataPath + "/playerSplash.jpg");
             // Language may already have switched live, so it is set back from the restored index.
-            zentrale.setLanguage((int)(((object[])(editor_settings.settingsTable)["lang"])[1]));
+            zentrale.setLanguage((int)editor_settings.settingsTable["lang"][1]);
             close();
             
         }

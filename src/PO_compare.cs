@@ -34,7 +34,7 @@ public class PO_compare : IComparer<string>
     {
         if (s.Length > 2)
         {
-            switch (String.IsInterned(s.Substring(0, 2)))
+            switch (s.Substring(0, 2))
             {
                 // A leading digit sorts before letters, so "SC_x" becomes "1SC_x" and sorts after
                 // AL names.

@@ -117,7 +117,7 @@ public partial class PRES_Material : Material {
 		{
             name = "nullMaterial-null";
 		}
-        texSlots = (TextureSlot[])new TextureSlot[TexturePropertyNames.Length];
+        texSlots = new TextureSlot[TexturePropertyNames.Length];
         for (int i = 0; i < TexturePropertyNames.Length; i++)
         {
             texSlots[i] = new TextureSlot(this, TexturePropertyNames[i]);
@@ -217,7 +217,7 @@ public partial class PRES_Material : Material {
 				}
                 texSlots[currentTexSlot].setTexture(value);
                 // Sets bit 2^slot. For example, slot 1 sets bit value 2.
-                textureChanged |= (int)Mathf.Pow(2f, (float)currentTexSlot);
+                textureChanged |= (int)Mathf.Pow(2f, currentTexSlot);
             }
             else
             {
@@ -235,7 +235,7 @@ public partial class PRES_Material : Material {
 
     public void SetTexture(string propertyName, PRES_Texture2D texture)
 	{
-		base.SetTexture(propertyName,(Texture)texture);
+		base.SetTexture(propertyName, texture);
 
 		if(texture != null)
 		{
@@ -395,7 +395,7 @@ public partial class PRES_Material : Material {
         if (source.materialType == PresenterMaterialTyp.IMAGE || source.materialType == PresenterMaterialTyp.FUNCTION)
         {
             color = source.color;
-            DnDTexture = (PRES_Texture2D)source.DnDTexture;
+            DnDTexture = source.DnDTexture;
         }
         else if (source.materialType == PresenterMaterialTyp.MATERIAL)
         {
@@ -425,11 +425,11 @@ public partial class PRES_Material : Material {
             }
             scalevec = texSlots[currentTexSlot].scalevec;
             offsetvec = texSlots[currentTexSlot].offsetvec;
-            textureChanged |= (int)Mathf.Pow(2f, (float)currentTexSlot);
+            textureChanged |= (int)Mathf.Pow(2f, currentTexSlot);
         }
         else if (source.MaterialType == PresenterMaterialTyp.DRAG_IMAGE)
         {
-            DnDTexture = (PRES_Texture2D)source.DnDTexture;
+            DnDTexture = source.DnDTexture;
             if (source.imageTyp == PRES_Texture2D.ImageType.TEXTURE)
             {
                 setColorFromTable(source.color);
@@ -463,7 +463,7 @@ public partial class PRES_Material : Material {
                 // arrowVec[0].y is a per-shader parameter that undo passes back through the props
                 // event as offset.y / -10.
                 arrowVec[0].y = 0;
-                textureChanged |= (int)Mathf.Pow(2f, (float)currentTexSlot);
+                textureChanged |= (int)Mathf.Pow(2f, currentTexSlot);
             }
             else if (shader.name.Contains("Transparent"))
             {

@@ -255,7 +255,7 @@ public class PresenterSymbol : GameObject {
             currMatStruct.undoStack.Push(currMatStruct.sharedMaterial.duplicate());
             currMatStruct.redoStack.Clear();
             currrenderer = renderer;
-            currMatStruct.sharedMaterial.TransferPropertiesFrom((PRES_Material)dropMat);
+            currMatStruct.sharedMaterial.TransferPropertiesFrom(dropMat);
             checkWater(renderer);
             setRenderTex();
         }

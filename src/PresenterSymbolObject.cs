@@ -238,7 +238,7 @@ public class PresenterSymbolObject : APresenterObject {
             curMi.mesh = mesh;
             curList.Add(curMi);
         
-             propHiearachieMaterialToMesh.Add((Material)kvp.Key, curList);
+             propHiearachieMaterialToMesh.Add(kvp.Key, curList);
         }
 
         int perf = (int)Zentrale.Option_settings.getCurrent("perf");
@@ -508,7 +508,7 @@ public class PresenterSymbolObject : APresenterObject {
                 continue;
             }
 
-            float checkDist = Mathf.Pow(nearFarDist, 2) + Mathf.Pow(nearFarDist * Mathf.Tan((float)Mathf.Deg2Rad * halfFov / 2) * cam.aspect, 2);
+            float checkDist = Mathf.Pow(nearFarDist, 2) + Mathf.Pow(nearFarDist * Mathf.Tan(Mathf.Deg2Rad * halfFov / 2) * cam.aspect, 2);
 
            
             if(distSqr < checkDist) {

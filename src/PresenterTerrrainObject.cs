@@ -24,7 +24,7 @@ class PresenterTerrrainObject : APresenterObject {
 
     public override void updateMeshes(float[][] data) {
         base.updateMeshes(data);
-        bool b = data == null ? false : true;
+        bool b = data != null;
         //visible == false => Bodenprojektion wurde ausgeschaltet -> Boden wieder aktiv setzen
         for(int i=0; i<sceneGo.Length; i++) {
             // The default ground renderer is on only while terrain is hidden.
