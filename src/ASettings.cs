@@ -12,7 +12,7 @@ using UnityEngine;
 public abstract class ASettings
 {
     string filename;
-    protected int gq;
+    protected int version;
 
     abstract protected object getSettings();
     abstract protected void setSettings(object o);
@@ -25,10 +25,10 @@ public abstract class ASettings
     /// Load runs here, before a derived constructor's body, so getSettings and setSettings must not
     /// depend on state set in that body.
     /// </summary>
-    public ASettings(string filename, int Version)
+    public ASettings(string filename, int version)
     {
         setFilename(filename);
-        gq = Version;
+        this.version = version;
         Load();
     }
 
@@ -40,7 +40,7 @@ public abstract class ASettings
 
     protected object[] getObjectsToSerialize()
     {
-        object[] rObj = new object[2] { gq, getSettings() };
+        object[] rObj = new object[2] { version, getSettings() };
         return rObj;
     }
 
@@ -49,7 +49,7 @@ public abstract class ASettings
         // A file written with another version is ignored, and the current settings stay as they
         // are.
         int i = (int)o[0];
-        if (i != gq)
+        if (i != version)
             return;
         setSettings(o[1]);
     }

@@ -113,7 +113,7 @@ public class FPSWalker : MonoBehaviour
             Vector3 moveDirection = Vector3.zero;
             bool hasUsedMouse = false;
 
-            float mude = (Input.GetKey(KeyCode.RightShift) || Input.GetKey(KeyCode.LeftShift)) ? 1.3f : 0.3f;
+            float speedFactor = (Input.GetKey(KeyCode.RightShift) || Input.GetKey(KeyCode.LeftShift)) ? 1.3f : 0.3f;
             // Counts time since the forward/back key was last released; a second press within 0.5
             // s raises dblSpeed by one, and a pause longer than that resets it to 1.
             if (Input.GetAxisRaw("Vertical") == 0 && dblClickCounter <= 0.5f)
@@ -136,14 +136,14 @@ public class FPSWalker : MonoBehaviour
             }
             if (Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftControl))
             {
-                rotationX += Input.GetAxisRaw("Horizontal") * 4 * mude;
-                moveDirection += new Vector3(0, 0, Input.GetAxisRaw("Vertical") * mude * dblSpeed);
+                rotationX += Input.GetAxisRaw("Horizontal") * 4 * speedFactor;
+                moveDirection += new Vector3(0, 0, Input.GetAxisRaw("Vertical") * speedFactor * dblSpeed);
             }
 
             else if (!Zentrale.guiIsActive)
             {
 
-                Vector3 m = new Vector3(Input.GetAxisRaw("Horizontal") * dblSpeed * mude, 0, Input.GetAxisRaw("Vertical") * dblSpeed * mude);
+                Vector3 m = new Vector3(Input.GetAxisRaw("Horizontal") * dblSpeed * speedFactor, 0, Input.GetAxisRaw("Vertical") * dblSpeed * speedFactor);
                 moveDirection += m;
                 if (m.sqrMagnitude != 0)
                 {
@@ -208,7 +208,7 @@ public class FPSWalker : MonoBehaviour
             {
                 // While PageUp is held the walker rises and gravity is skipped; releasing it holds
                 // height until PageDown clears isUp.
-                moveDirection.y = 300 * Time.deltaTime * mude; isUp = true;
+                moveDirection.y = 300 * Time.deltaTime * speedFactor; isUp = true;
             }
             else if (isUp)//stop movin when air button is released
             {

@@ -78,11 +78,11 @@ class LoadTextFile : MonoBehaviour {
             // ".bin".
             string legacyFileName = System.IO.Path.GetFileNameWithoutExtension(filename);
             if(File.Exists(legacyFileName + ".bin") == false) {
-                LegacyLLS Llh =  GameObject.FindObjectOfType(typeof(LegacyLLS)) as LegacyLLS;
-                if(Llh == null)
-                    Debug.Log("Llh = null");
+                LegacyLLS legacyLoader =  GameObject.FindObjectOfType(typeof(LegacyLLS)) as LegacyLLS;
+                if(legacyLoader == null)
+                    Debug.Log("legacyLoader = null");
                 else {
-                    yield return StartCoroutine(Llh.readLegacyScript(legacyFileName, isUpdate));
+                    yield return StartCoroutine(legacyLoader.readLegacyScript(legacyFileName, isUpdate));
                 }
             }
             else {
@@ -139,11 +139,11 @@ class LoadTextFile : MonoBehaviour {
     public string writeBin(string filename, bool styleExport) {
         Debug.Log("saveBin: " + filename + "  " + Time.timeSinceLevelLoad);
         string[] s = File.ReadAllLines("presenter.license", Encoding.Default);
-        string imPftname = filename + ".bin";
+        string binFileName = filename + ".bin";
         long[] fPos = new long[5];
         long fSave = 0;
         Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        using (BinaryWriter binw = new BinaryWriter(File.Open(imPftname, FileMode.Create))) { 
+        using (BinaryWriter binw = new BinaryWriter(File.Open(binFileName, FileMode.Create))) { 
             binw.Write("alsaRen binFile copyright:welbenia.de");
             binw.Write("version:2.10");
             string s1 = "alsaRen Lic: " + s[0];
@@ -314,7 +314,7 @@ class LoadTextFile : MonoBehaviour {
             }
         }
         Debug.Log("saveBin ready " +Time.timeSinceLevelLoad);
-        return imPftname;
+        return binFileName;
     }
 
 
@@ -372,31 +372,31 @@ class LoadTextFile : MonoBehaviour {
         }
     }
 
-    public static object readUnityObject(BinaryReader binw, Type type) {
+    public static object readUnityObject(BinaryReader binr, Type type) {
         if (type.Equals(typeof(Color))) {
-            Color rVal = new Color(binw.ReadSingle(), binw.ReadSingle(), binw.ReadSingle(), binw.ReadSingle());
+            Color rVal = new Color(binr.ReadSingle(), binr.ReadSingle(), binr.ReadSingle(), binr.ReadSingle());
             return rVal;
         }
         if (type == typeof(Vector3)) {
-            Vector3 rVal = new Vector3(binw.ReadSingle(), binw.ReadSingle(), binw.ReadSingle());
+            Vector3 rVal = new Vector3(binr.ReadSingle(), binr.ReadSingle(), binr.ReadSingle());
             return rVal;
         }
 
         if (type.Equals(typeof(Vector2))) {
-            Vector2 rVal = new Vector2( binw.ReadSingle(), binw.ReadSingle());
+            Vector2 rVal = new Vector2( binr.ReadSingle(), binr.ReadSingle());
             return rVal;
         }
 
         if (type.Equals(typeof(float)))
-            return binw.ReadSingle();
+            return binr.ReadSingle();
         if (type .Equals(typeof(int)))
-            return binw.ReadInt32();
+            return binr.ReadInt32();
         if (type.Equals(typeof(bool)))
-            return binw.ReadBoolean();
+            return binr.ReadBoolean();
         // Lookup order: the exact shader name, then the name under the "Presenter/" prefix, then
         // the default shader. An unknown name therefore never yields null.
         if (type.Equals(typeof(Shader))) {
-            string n = binw.ReadString();
+            string n = binr.ReadString();
             if (Shader.Find(n) != null)
                 return Shader.Find(n);
             else if (Shader.Find("Presenter/" + n) != null)
@@ -404,12 +404,12 @@ class LoadTextFile : MonoBehaviour {
             return PRES_Material.defaultShader;
         }
         if (type.Equals(typeof(TextureWrapMode)))
-            return (TextureWrapMode)System.Enum.Parse(typeof(TextureWrapMode), binw.ReadString());
+            return (TextureWrapMode)System.Enum.Parse(typeof(TextureWrapMode), binr.ReadString());
         if (type.Equals(typeof(PRES_Texture2D.AlphaType)))
-            return (PRES_Texture2D.AlphaType) System.Enum.Parse(typeof(PRES_Texture2D.AlphaType), binw.ReadString());
+            return (PRES_Texture2D.AlphaType) System.Enum.Parse(typeof(PRES_Texture2D.AlphaType), binr.ReadString());
         if (type.Equals(typeof(PRES_Texture2D.ImageType)))
-            return (PRES_Texture2D.ImageType)System.Enum.Parse(typeof(PRES_Texture2D.ImageType), binw.ReadString());
-        return binw.ReadString();
+            return (PRES_Texture2D.ImageType)System.Enum.Parse(typeof(PRES_Texture2D.ImageType), binr.ReadString());
+        return binr.ReadString();
     }
 
     // Import neuer HLS bin
@@ -423,9 +423,9 @@ class LoadTextFile : MonoBehaviour {
     /// </summary>
     public IEnumerator openBin(string filename, bool web, bool isUpdate = false) {
         // A player's scene is named with its ".bin" already.
-        string iPn = (web || filename.ToLower().EndsWith(".bin") ? filename : filename + ".bin");
+        string binFileName = (web || filename.ToLower().EndsWith(".bin") ? filename : filename + ".bin");
 
-        yield return StartCoroutine(setBinStream(iPn));
+        yield return StartCoroutine(setBinStream(binFileName));
         if (binStream == null) yield break;
 
         long[] fPos = new long[6];
@@ -496,9 +496,9 @@ class LoadTextFile : MonoBehaviour {
                 }
                 dic.Add(key, rows);
             }
-            // Builds the objects into po. No ".bin" stands beside iPn, so loadSymbols leaves the
-            // properties to the rest of this method.
-            yield return StartCoroutine(loadSymbols(dic, iPn, isUpdate, web));
+            // Builds the objects into po. No ".bin" stands beside binFileName, so loadSymbols
+            // leaves the properties to the rest of this method.
+            yield return StartCoroutine(loadSymbols(dic, binFileName, isUpdate, web));
 
             // textures
             seekSection(binr, fPos, 3);

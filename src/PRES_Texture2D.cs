@@ -174,13 +174,13 @@ public class PRES_Texture2D : Texture2D
         writer.Write(imgageCount);
         if (imgageCount == 1)
         {
-            long data1 = 0, data2 = 0;
+            long lastWriteTicks = 0, fileLength = 0;
             // Time and length of the source file are stored so setData can tell whether the file
             // on disk is unchanged; both stay 0 without a file.
             if (fiOrig != null && fiOrig.Exists)
             {
-                data1 = fiOrig.LastWriteTime.Ticks;
-                data2 = fiOrig.Length;
+                lastWriteTicks = fiOrig.LastWriteTime.Ticks;
+                fileLength = fiOrig.Length;
             }
             byte[] encodedImageData;
             // The original file bytes are kept when present, so the saved copy is not the
@@ -189,8 +189,8 @@ public class PRES_Texture2D : Texture2D
             else encodedImageData = EncodeToPNG();
             writer.Write(encodedImageData.Length);
             writer.Write(encodedImageData);
-            writer.Write(data1);
-            writer.Write(data2);
+            writer.Write(lastWriteTicks);
+            writer.Write(fileLength);
         }
         LoadTextFile.writeUnityObject(writer, wrapMode);
         LoadTextFile.writeUnityObject(writer, currentAlphaType);
@@ -225,15 +225,15 @@ public class PRES_Texture2D : Texture2D
             LoadImage(imgDataBytes);
             if (newVersion > 1)
             {
-                Int64 data1 = reader.ReadInt64();
-                Int64 data2 = reader.ReadInt64();
+                Int64 lastWriteTicks = reader.ReadInt64();
+                Int64 fileLength = reader.ReadInt64();
                 if (!Zentrale.isWeb)
                 {
                     FileInfo fi = new FileInfo(name);
                     // Only an unchanged file on disk is reloaded, once the stored image type is
                     // read below; otherwise the name gets a time suffix and the internal marker,
                     // so it is not taken for that file.
-                    if (fi.Exists && fi.LastWriteTime.Ticks == data1 && data2 == fi.Length)
+                    if (fi.Exists && fi.LastWriteTime.Ticks == lastWriteTicks && fileLength == fi.Length)
                     {
                         reload = true;
                     }
@@ -274,8 +274,8 @@ public class PRES_Texture2D : Texture2D
         }
     }
 
-    public void replaceContent(string filéname) {
-        downloadImg(filéname);
+    public void replaceContent(string filename) {
+        downloadImg(filename);
 
     }
     private void resizeToPoT_alpha(int max, int algo, bool mipmap) {

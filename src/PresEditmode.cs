@@ -198,11 +198,11 @@ public partial class PresEditmode : MonoBehaviour {
                 } else {
                     // The drag cube takes the thumbnail's proportions, except for materials, which
                     // are shown as a uniform cube.
-                    Vector3 bub = dragHit.collider.transform.localScale;
+                    Vector3 thumbScale = dragHit.collider.transform.localScale;
                     
                     if(pm.MaterialType == PRES_Material.PresenterMaterialTyp.MATERIAL) {
                         dropMat.MaterialType = PRES_Material.PresenterMaterialTyp.DRAG_MATERIAL;
-                        bub = Vector3.one;
+                        thumbScale = Vector3.one;
                     }
                     else if(pm.MaterialType == PRES_Material.PresenterMaterialTyp.IMAGE) {
                         dropMat.MaterialType = PRES_Material.PresenterMaterialTyp.DRAG_IMAGE;
@@ -214,7 +214,7 @@ public partial class PresEditmode : MonoBehaviour {
                     // Properties are copied into the shared dropMat rather than keeping a
                     // reference, so later edits to dropMat do not change the thumbnail.
                     dropMat.TransferPropertiesFrom(pm);
-                    dragCube.transform.localScale = bub * screenSizeFactor * 0.5f;
+                    dragCube.transform.localScale = thumbScale * screenSizeFactor * 0.5f;
                 }
 
                 isDrag(dragCube);

@@ -624,9 +624,9 @@ public class Zentrale : MonoBehaviour {
 			texCube.ReadPixels(new Rect(tx, ty, th, th), 0, 0,false);
 			byte[] bytes = texCube.EncodeToPNG();			
 		
-			// folders[4] is UserPanoImgPath; the faces are always written as pano0..pano5 there,
-			// whatever name was given in p.
-			File.WriteAllBytes(folders[4]+"/pano"+i.ToString()+".png" , bytes);
+			// The faces are always written as pano0..pano5 in UserPanoImgPath, whatever name was
+			// given in p.
+			File.WriteAllBytes(UserPanoImgPath+"/pano"+i.ToString()+".png" , bytes);
 		}
 		getbacklight().enabled = false;
 		// Sets the viewport back to the full screen after pixelRect had narrowed it to the centre
@@ -657,7 +657,7 @@ public class Zentrale : MonoBehaviour {
 			texCube.ReadPixels(new Rect(tx, ty, th, th), 0, 0,false);
 			byte[] bytes = texCube.EncodeToPNG();			
 		
-			File.WriteAllBytes(folders[4]+"/pano"+i.ToString()+".png" , bytes);
+			File.WriteAllBytes(UserPanoImgPath+"/pano"+i.ToString()+".png" , bytes);
 		}
 		getbacklight().enabled = false;
 		cam.rect = new Rect(0,0,1,1);

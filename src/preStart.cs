@@ -42,10 +42,10 @@ public class preStart : MonoBehaviour
 		// afterwards.
 		DontDestroyOnLoad(this);
 	
-		StartCoroutine(foo());
+		StartCoroutine(showSplashAndLoad());
 	}
 	
-	IEnumerator foo(){
+	IEnumerator showSplashAndLoad(){
 		yield return new WaitForSeconds (0.2f);
 		if(!Application.isEditor && showSplash){
 			yield return new WaitForSeconds (splashDuration);
