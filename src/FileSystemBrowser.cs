@@ -5,7 +5,7 @@ using UnityEngine;
 using System.IO;
 public class FileSystemBrowser
 {
-    public enum modes { FILES_AND_DIRECTORIES, FILES_ONLY, DIRECTORIES_ONLY, load = FILES_AND_DIRECTORIES, importImage = DIRECTORIES_ONLY };
+    public enum modes { FILES_AND_DIRECTORIES, FILES_ONLY, DIRECTORIES_ONLY };
     public Texture2D fileTexture;
     Texture2D dirTexture;
     Texture2D dirUpTexture;

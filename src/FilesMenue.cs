@@ -222,7 +222,7 @@ public class FilesMenue : MenueWindow_abstract
         filebrowser.okButtonText = Zentrale.TextList[(string)modesTable[mode][0]];
         filebrowser.toggle = modesTable[mode][1] != null && (bool)modesTable[mode][1];
         // Modes below 7 act on files; 7 and up pick images for the preview.
-        filebrowser.mode = mode < 7 ? FileSystemBrowser.modes.load : FileSystemBrowser.modes.importImage;
+        filebrowser.mode = mode < 7 ? FileSystemBrowser.modes.FILES_AND_DIRECTORIES : FileSystemBrowser.modes.DIRECTORIES_ONLY;
     }
 
     private void setOK()
